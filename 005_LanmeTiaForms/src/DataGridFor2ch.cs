@@ -3,6 +3,8 @@ namespace LanmeTia.Forms
   /// <summary> 2ch関連検索用にDataGridを拡張したクラス</summary>
   public partial class DataGridFor2ch : global::System.Windows.Forms.DataGrid
   {
+    private int lastRowSelected;
+    private bool rowSelecting;
 
     /// <summary> マウスを動かした時</summary>
     /// <param name="e">マウスイベント</param>

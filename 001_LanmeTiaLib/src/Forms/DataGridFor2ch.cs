@@ -83,6 +83,12 @@ namespace LanmeTia.Lib.Forms
 				base.OnMouseDown(e);
 		}
 
+		protected override void OnEnter(EventArgs e)
+		{
+			// No cell is edited here, so the base grid's editor is not opened on the current cell;
+			// on Mono that fails when the read-only list is empty, as with an unreachable board.
+		}
+
 		protected override void OnControlAdded(ControlEventArgs e)
 		{
 			base.OnControlAdded(e);

@@ -31,6 +31,23 @@ namespace LanmeTia.TaldaTec.Forms
 		private MenuItem menuItemDialogMaxMin;
 		private string imageUrl;
 
+		/// <summary>
+		/// コンストラクタ
+		/// </summary>
+		public OriginalViewForm(ThumbViewer viewer)
+		{
+			InitializeComponent();
+
+			parentViewer = viewer;
+			fontSave = new Font("ＭＳ Ｐゴシック", 14, FontStyle.Bold);
+			bMultiDisplay = Screen.AllScreens.Length > 1;
+
+			// The wheel and the middle-button drag scroll the picture; no designer line hooks them.
+			this.MouseWheel += new MouseEventHandler(this.OriginalViewForm_myMouseWheel);
+			this.pictureBox1.MouseDown += new MouseEventHandler(this.pictureBox1_myMouseDown);
+			this.pictureBox1.MouseMove += new MouseEventHandler(this.pictureBox1_myMouseMove);
+		}
+
 		/// <summary> 
 		/// クリーンアップ コード
 		/// </summary>
