@@ -268,22 +268,24 @@ namespace LanmeTia.TaldaTec.Forms
 					break;
 				}
 
-				// Locking on the type is shared by both threads. Setting dlBefore claims an index,
-				// so the other thread skips it rather than downloading it twice.
+				// Locking on the type is shared by both threads. Setting dlBefore claims the first
+				// index from imgCount that no thread has taken, so each address goes to one thread.
+				int index;
 				lock(typeof(FormMain))
 				{
-					if(!dlBefore[imgCount])
+					index = imgCount;
+					while(index < totalImgNum && dlBefore[index])
 					{
-						dlBefore[imgCount] = true;
+						index++;
 					}
-					else
+					if(index >= totalImgNum)
 					{
-						imgCount++;
-						continue;
+						break;
 					}
+					dlBefore[index] = true;
 				}
 
-				string url = arrayUrlList[imgCount];
+				string url = arrayUrlList[index];
 				Image image = LanmeTia.Lib.Net.WebDownload.downloadImage(url);
 				if(image != null)
 				{
@@ -293,18 +295,17 @@ namespace LanmeTia.TaldaTec.Forms
 					showImgCount++;
 				}
 				
-				// dlAfter marks the index as finished. Only the first thread to get here advances
-				// imgCount, so the count is not moved twice for one index.
+				// dlAfter marks the index as finished. imgCount moves over the finished indexes in
+				// order, so it counts the addresses done and Next goes on from the first one not done.
 				lock(typeof(FormMain))
 				{
-					if(dlAfter[imgCount])
+					dlAfter[index] = true;
+					while(imgCount < totalImgNum && dlAfter[imgCount])
 					{
-						continue;
+						imgCount++;
 					}
-
-					dlAfter[imgCount] = true;
-					imgCount++;
-					thumbViewer.setStatusBarDownCount(imgCount - 1, totalImgNum);
+					// The status bar, like the thumbnails, is changed on the window's thread.
+					this.Invoke(new MethodInvoker(delegate { thumbViewer.setStatusBarDownCount(imgCount, totalImgNum); }));
 				}
 			
 				// showImgCountOneDisp goes up once per thumbnail added. When it reaches showImgNum
@@ -320,7 +321,7 @@ namespace LanmeTia.TaldaTec.Forms
 			working = false; //このままこのスレッドを終了して
 			if(imgCount >= totalImgNum)
 			{
-				thumbViewer.setStatusBarDispCount(1, 1);
+				this.Invoke(new MethodInvoker(delegate { thumbViewer.setStatusBarDispCount(1, 1); }));
 			}
 		}
 
