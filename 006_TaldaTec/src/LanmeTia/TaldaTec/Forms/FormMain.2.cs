@@ -321,7 +321,7 @@ namespace lanmetia.taldatec.forms
 				rootPath = "img";
 				if(!Directory.Exists(rootPath)){Directory.CreateDirectory(rootPath);}
 			}
-			string imgPath = rootPath + @"\" + newDir;
+			string imgPath = System.IO.Path.Combine(rootPath, newDir);
 			//保存する場所が無い場合
 			if(!Directory.Exists(imgPath)){Directory.CreateDirectory(imgPath);}
 
@@ -331,7 +331,7 @@ namespace lanmetia.taldatec.forms
 				// overwrite each other in a folder, whatever their original format, and are always
 				// written as JPEG.
 				string fileName = System.IO.Path.GetFileName(webImage.getImageURL());
-				string saveFilePath = imgPath + @"\" + fileName;				
+				string saveFilePath = System.IO.Path.Combine(imgPath, fileName);				
 				webImage.getImage().Save(saveFilePath, System.Drawing.Imaging.ImageFormat.Jpeg);
 				addCount ++;
 			}

@@ -389,7 +389,7 @@ namespace LanmeTia.TaldaTec.Forms
 				}
 			}
 
-			string sPath = sRootPath + "\\" + sDir;
+			string sPath = System.IO.Path.Combine(sRootPath, sDir);
 			//保存ディレクトリがない
 			if(!Directory.Exists(sPath))
 			{
@@ -408,7 +408,7 @@ namespace LanmeTia.TaldaTec.Forms
 				{
 					fileName = fileName.Replace("?", "");
 				}
-				string savePath = sPath + "\\" + fileName;
+				string savePath = System.IO.Path.Combine(sPath, fileName);
                 // Every file is written as JPEG, whatever its extension.
                 wi.image.Save(savePath, System.Drawing.Imaging.ImageFormat.Jpeg);
 
