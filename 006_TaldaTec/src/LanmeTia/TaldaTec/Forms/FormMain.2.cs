@@ -254,28 +254,25 @@ namespace lanmetia.taldatec.forms
 			if(htmlUrl == ""){
 				working = false;
 			}else{
-				do{
-					// The list is fetched again on each pass, and addCount is kept across passes,
-					// so later passes only resume where the count left off.
-					string[] urlList = wi2ch.getImageUrlList(htmlUrl);							
-					totalImgNum = urlList.Length;	
-				
-					foreach(string url in urlList){		
-						// Stops once as many images have been tried as the latest list holds, or
-						// when working is cleared.
-						if(!working || addCount >= totalImgNum){ break;}					
-						// Caps one run at about a dozen attempts, counting failed downloads too.
-						if(addCount > 10)break;
+				// The list is fetched and walked once; then the thread ends.
+				string[] urlList = wi2ch.getImageUrlList(htmlUrl);							
+				totalImgNum = urlList.Length;	
+			
+				foreach(string url in urlList){		
+					// Stops once as many images have been tried as the list holds, or when working
+					// is cleared.
+					if(!working || addCount >= totalImgNum){ break;}					
+					// Caps one run at about a dozen attempts, counting failed downloads too.
+					if(addCount > 10)break;
 
-						Image img = downloadImage(url);
-						if(img != null){		
-							WebImage wi = new WebImage(url);
-							wi.setImage(img);
-							addToThumbViewer(wi);
-						}							
-						addCount ++;
-					}
-				}while(working);
+					Image img = downloadImage(url);
+					if(img != null){		
+						WebImage wi = new WebImage(url);
+						wi.setImage(img);
+						addToThumbViewer(wi);
+					}							
+					addCount ++;
+				}
 
 				working = false;
 			}
