@@ -1,0 +1,103 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using lanmetia.taldatec.for2ch;
+using lanmetia.taldatec.forms;
+using lanmetia.taldatec.webimagelib;
+using Xunit;
+
+/// <summary>TaldaTec alpha ver0.101, the older program, through its FormMain as it joins it.</summary>
+public class TaldaTec101Tests : FormTest
+{
+	private FormMain Start()
+	{
+		FormMain form = new FormMain();
+		form.Show();
+		Application.DoEvents();
+		return form;
+	}
+
+	private static string[] Urls(ThumbViewer viewer)
+	{
+		return viewer.getWebImage().Select(image => image.getImageURL()).ToArray();
+	}
+
+	private static WebImage Shown(ThumbViewer viewer, string url)
+	{
+		WebImage image = new WebImage(url);
+		image.setImage(Picture());
+		viewer.Add(image);
+		return image;
+	}
+
+	private static string[] Rows(ThreadList list)
+	{
+		DataTable table = ((DataSet)Find<DataGrid>(list, "dataGridThreadList").DataSource).Tables["ThreadList"];
+		return table.Rows.Cast<DataRow>().Select(row => string.Join("|", row.ItemArray)).ToArray();
+	}
+
+	[Fact]
+	public void ThreadListShowsTheBoardsThreadsWhoseKeyStartsWith1()
+	{
+		board.Thread("1165000002", "二番目のスレ", "b");
+		board.Thread("1165000001", "一番目のスレ", "a", "a2");
+		board.Thread("9240000000", "過去ログ", "c");
+		Assert.Equal(new[] {"0001|1165000001|一番目のスレ (2)", "0002|1165000002|二番目のスレ (1)"},
+			Rows(new ThreadList(new ThumbViewer())));
+
+		using(new Board())
+			Assert.Empty(Rows(new ThreadList(new ThumbViewer())));
+	}
+
+	[Fact]
+	public void OpeningAThreadShowsItsPicturesOnceAndTheDownloadEnds()
+	{
+		string p1 = board.Picture("http://images.example.com/p1.jpg");
+		string p2 = board.Picture("http://images.example.com/p2.png");
+		string p3 = board.Picture("http://uploader.example.net/p3.gif");
+		string dat = board.Thread("1165000001", "スレ", p1, p2.Substring(1), p3 + " <br> " + p1, "http://uploader.example.net/missing.jpg");
+		FormMain form = Start();
+		ThumbViewer viewer = form.getThumbViewerControlInstance();
+
+		viewer.startDownload(dat);
+		WaitFor(() => !Working(form), "the download thread to end");
+		Assert.Equal(new[] {p1, p2, p3}, Urls(viewer).OrderBy(url => url));
+		Assert.Equal("Images : 3/4", Find<StatusBar>(form, "statusBar").Text);
+		Assert.Equal(1, board.Requests(dat));
+
+		// One run tries a dozen pictures at the most.
+		string[] many = Enumerable.Range(1, 15).Select(i => board.Picture("http://images.example.com/m" + i + ".jpg")).ToArray();
+		viewer.startDownload(board.Thread("1165000002", "15枚", many));
+		WaitFor(() => !Working(form), "the download thread to end");
+		Assert.Equal(11, many.Count(url => board.Requests(url) == 1));
+		Assert.Equal("Images : 14/15", Find<StatusBar>(form, "statusBar").Text);
+	}
+
+	[Fact]
+	public void SavingWritesTheMarkedPicturesAsJpegIntoADayOrMonthFolder()
+	{
+		string root = Path.Combine(workDir, "saved");
+		Settings(root, 0);
+		FormMain form = Start();
+		ThumbViewer viewer = form.getThumbViewerControlInstance();
+		Shown(viewer, "http://images.example.com/a.png").toggleSavePic();
+		Shown(viewer, "http://images.example.com/b.png");
+		Shown(viewer, "http://images.example.com/c.gif").toggleSavePic();
+
+		form.saveImages();
+		string day = Path.Combine(root, DateTime.Now.ToString("yyyyMMdd"));
+		string[] files = Directory.GetFiles(day).OrderBy(f => f).ToArray();
+		Assert.Equal(new[] {"a.png", "c.gif"}, files.Select(Path.GetFileName));
+		Assert.All(files, f => Assert.Equal(new byte[] {0xFF, 0xD8}, File.ReadAllBytes(f).Take(2)));
+		Assert.Equal("Save 2 image(s) to " + day, Find<StatusBar>(form, "statusBar").Text);
+		form.Dispose();
+
+		Settings("", 1);
+		form = Start();
+		Shown(form.getThumbViewerControlInstance(), "http://images.example.com/d.jpg").toggleSavePic();
+		form.saveImages();
+		Assert.True(File.Exists(Path.Combine(workDir, "img", DateTime.Now.ToString("yyyyMM"), "d.jpg")));
+	}
+}
