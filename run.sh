@@ -37,7 +37,7 @@ display() {
 }
 
 start() {
-	deps && build && display
+	deps; build; display
 	mono "$top/stubs/BoardServer/bin/Debug/net48/BoardServer.exe" "$top/stubs/board" 0 > >(tee "$tmp/board.log") &
 	until grep -q "127.0.0.1:" "$tmp/board.log" 2>/dev/null; do sleep 0.1; done
 	cd "$here"
@@ -47,9 +47,9 @@ start() {
 case "${1:-}" in
 	deps) deps ;;
 	test)
-		deps && build && display
+		deps; build; display
 		rc=0
-		mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+		mono --debug "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
 			"$top/tests/bin/Debug/net48/Tests.dll" -noappdomain | tee "$tmp/test.log" || rc=$?
 		sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\).*/\1 \2 \3/p' "$tmp/test.log" |
 			{ read -r total errors failed && echo "xunit: $((total - failed)) passed, $((failed + errors)) failed"; } || true

@@ -152,6 +152,26 @@ public abstract class FormTest : IDisposable
 			.Invoke(menu, new object[] {EventArgs.Empty});
 	}
 
+	/// <summary>
+	/// Runs act on the dialog of type T once it shows: call it before the action that opens the
+	/// dialog, which then returns when act has closed it.
+	/// </summary>
+	public static void WhenShown<T>(Action<T> act) where T : Form
+	{
+		System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+		timer.Interval = 50;
+		timer.Tick += delegate
+		{
+			T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(form => form.Visible);
+			if(dialog != null)
+			{
+				timer.Dispose();
+				act(dialog);
+			}
+		};
+		timer.Start();
+	}
+
 	public static T Find<T>(Control parent, string name) where T : Control
 	{
 		return (T)parent.Controls.Find(name, true).Single();

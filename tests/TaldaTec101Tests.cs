@@ -100,4 +100,97 @@ public class TaldaTec101Tests : FormTest
 		form.saveImages();
 		Assert.True(File.Exists(Path.Combine(workDir, "img", DateTime.Now.ToString("yyyyMM"), "d.jpg")));
 	}
+
+	[Fact]
+	public void KeysMoveAndMarkAndTheFullSizeViewerFollows()
+	{
+		FormMain form = Start();
+		ThumbViewer viewer = form.getThumbViewerControlInstance();
+		int cols = viewer.getCols();
+		WebImage[] images = Enumerable.Range(0, cols + 2).Select(i => Shown(viewer, "http://images.example.com/" + i + ".png")).ToArray();
+		Key(viewer, Keys.Right);
+		Key(viewer, Keys.Left);
+		Assert.Equal(0, viewer.getSelectedIndex()); // Left stops at the start of a row
+		Key(viewer, Keys.Down);
+		Assert.Equal(cols, viewer.getSelectedIndex());
+		Key(viewer, Keys.Up);
+		Key(viewer, Keys.Right);
+		Key(viewer, Keys.Space);
+		Assert.True(images[1].isSavePic());
+
+		Key(viewer, Keys.Enter);
+		OriginalViewForm view = Open<OriginalViewForm>();
+		Assert.Equal("TaldaTec. - http://images.example.com/1.png (80×60)", view.Text);
+		Key(view, Keys.Right);
+		Assert.Equal(2, viewer.getSelectedIndex());
+		Assert.Equal("TaldaTec. - http://images.example.com/2.png (80×60)", view.Text);
+		Key(view, Keys.Space);
+		Assert.True(images[2].isSavePic());
+		Key(view, Keys.Escape);
+		Assert.True(view.IsDisposed);
+	}
+
+	[Fact]
+	public void OptionsOkWritesTheSettingsThatTheNextStartReads()
+	{
+		string root = Path.Combine(workDir, "pictures");
+		FormMain form = Start();
+		WhenShown<OptionForm>(dialog =>
+		{
+			Find<TextBox>(dialog, "textBoxSavePath").Text = root;
+			Find<RadioButton>(dialog, "radioFolderDay").Checked = true;
+			Find<Button>(dialog, "buttonOK").PerformClick();
+		});
+		form.Menu.MenuItems[3].MenuItems[0].PerformClick();
+		form.Dispose();
+
+		form = Start();
+		WhenShown<OptionForm>(dialog =>
+		{
+			Assert.Equal(root, Find<TextBox>(dialog, "textBoxSavePath").Text);
+			Assert.True(Find<RadioButton>(dialog, "radioFolderDay").Checked);
+			dialog.Close();
+		});
+		form.Menu.MenuItems[3].MenuItems[0].PerformClick();
+		Shown(form.getThumbViewerControlInstance(), "http://images.example.com/a.png").toggleSavePic();
+		form.saveImages();
+		Assert.True(File.Exists(Path.Combine(root, DateTime.Now.ToString("yyyyMMdd"), "a.png")));
+	}
+
+	[Fact]
+	public void ViewMenuReopensTheThreadListAndPutsItBackAndFileExitCloses()
+	{
+		FormMain form = Start();
+		MenuItem view = form.Menu.MenuItems[2];
+		Open<ThreadList>().Close();
+		Popup(view);
+		Assert.True(view.MenuItems[0].Enabled);
+		view.MenuItems[0].PerformClick();
+		ThreadList list = Open<ThreadList>();
+		list.Left = 10;
+
+		view.MenuItems[1].PerformClick();
+		Assert.Equal(Screen.PrimaryScreen.WorkingArea.Width - 300, form.Width);
+		Assert.Equal(new System.Drawing.Rectangle(form.Width, 0, 300, Screen.PrimaryScreen.WorkingArea.Height), list.Bounds);
+
+		form.Menu.MenuItems[0].MenuItems[2].PerformClick();
+		Assert.Empty(Application.OpenForms);
+	}
+}
+
+/// <summary>The image links both programs pick from a thread.</summary>
+public class ImageLinkTests : FormTest
+{
+	[Fact]
+	public void BothProgramsPickHttpAndTtpLinksOnceInReversePageOrder()
+	{
+		string dat = board.Thread("1165000001", "スレ",
+			"http://a.example.com/1.jpg <br> ttp://b.example.com/x/2.PNG",
+			"http://a.example.com/1.jpg http://c.example.com/3.gif?size=big.bmp",
+			"http://a.example.com/page.html http://d.example.com/4.jpeg");
+		string[] expected = {"http://d.example.com/4.jpeg", "http://c.example.com/3.gif?size=big.bmp",
+			"http://a.example.com/1.jpg", "http://b.example.com/x/2.PNG"};
+		Assert.Equal(expected, new LanmeTia.TaldaTec.For2ch.ImagesFrom2ch().getImageUrlList(dat));
+		Assert.Equal(expected, new lanmetia.taldatec.for2ch.ImagesFrom2ch().getImageUrlList(dat));
+	}
 }

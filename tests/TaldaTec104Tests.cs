@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.Drawing;
+using System.Reflection;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -101,6 +103,21 @@ public class TaldaTec104Tests : FormTest
 	}
 
 	[Fact]
+	public void EscapeStopsTheDownload()
+	{
+		string[] pictures = Enumerable.Range(1, 35).Select(i => board.Picture("http://images.example.com/b" + i + ".jpg")).ToArray();
+		FormMain form = Start();
+		ThumbViewer viewer = form.getThumbViewerControlInstance();
+
+		viewer.startDownload(board.Thread("1165000002", "35枚", pictures), "35枚");
+		Key(viewer, Keys.Escape);
+		WaitFor(() => !Working(form), "the download threads to stop");
+		// Each thread ends with the picture it had in hand.
+		Assert.InRange(pictures.Sum(url => board.Requests(url)), 1, 2);
+		Assert.InRange(Urls(viewer).Length, 1, 2);
+	}
+
+	[Fact]
 	public void SavingWritesTheMarkedPicturesAsJpegIntoADayOrMonthFolder()
 	{
 		string root = Path.Combine(workDir, "saved");
@@ -129,5 +146,210 @@ public class TaldaTec104Tests : FormTest
 		Shown(viewer, "http://images.example.com/d.jpg").toggleSavePic();
 		form.saveImages();
 		Assert.True(File.Exists(Path.Combine(workDir, "img", DateTime.Now.ToString("yyyyMM"), "d.jpg")));
+	}
+}
+
+/// <summary>TaldaTec alpha ver0.104: the jobs around the thumbnails, viewers, options and windows.</summary>
+public class TaldaTec104WindowTests : FormTest
+{
+	private readonly FormMain form;
+	private readonly ThumbViewer viewer;
+
+	public TaldaTec104WindowTests()
+	{
+		Settings("", 1, 200, 100);
+		form = new FormMain();
+		form.Show();
+		Application.DoEvents();
+		viewer = form.getThumbViewerControlInstance();
+	}
+
+	private WebImage[] Shown(int count, int w = 80, int h = 60)
+	{
+		return Enumerable.Range(0, count).Select(i =>
+		{
+			WebImage image = new WebImage("http://images.example.com/" + i + ".png");
+			image.image = Picture(w, h);
+			viewer.Add(image);
+			return image;
+		}).ToArray();
+	}
+
+	private MenuItem View
+	{
+		get { return form.Menu.MenuItems[2]; }
+	}
+
+	private string Info
+	{
+		get { return Find<StatusBar>(viewer, "statusBar").Panels[0].Text; }
+	}
+
+	[Fact]
+	public void StartReadsTheThumbnailSizeAndPutsTheThreadListOnTheRight()
+	{
+		Assert.Equal(200, viewer.getThumbWidth());
+		Assert.Equal(100, viewer.getThumbHeight());
+		ThreadList list = Open<ThreadList>();
+		Assert.Equal(Screen.PrimaryScreen.WorkingArea.Width - 300, form.Width);
+		Assert.Equal(new Rectangle(form.Width, 0, 300, Screen.PrimaryScreen.WorkingArea.Height), list.Bounds);
+	}
+
+	[Fact]
+	public void ClicksAndArrowKeysMoveTheSelectionAndHoverShowsTheAddress()
+	{
+		int cols = viewer.getCols();
+		Shown(2 * cols + 1);
+		// The thumbnail of index 1: past the title, the number strip and one column of 200 + 10.
+		Point second = new Point(10 + 210 + 20, 50 + 15 + 20);
+		typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
+			.Invoke(viewer, new object[] {new MouseEventArgs(MouseButtons.Left, 1, second.X, second.Y, 0)});
+		Assert.Equal(1, viewer.getSelectedIndex());
+
+		for(int i = 1; i < cols; i++)
+			Key(viewer, Keys.Right);
+		Assert.Equal(cols, viewer.getSelectedIndex()); // Right goes on to the next row
+		Key(viewer, Keys.Right);
+		Key(viewer, Keys.Down);
+		Assert.Equal(cols + 1, viewer.getSelectedIndex()); // no picture below on the short last row
+		Key(viewer, Keys.Left);
+		Key(viewer, Keys.Down);
+		Assert.Equal(2 * cols, viewer.getSelectedIndex());
+		Key(viewer, Keys.Up);
+		Assert.Equal(cols, viewer.getSelectedIndex());
+
+		Cursor.Position = viewer.PointToScreen(second);
+		typeof(Control).GetMethod("OnMouseMove", BindingFlags.Instance | BindingFlags.NonPublic)
+			.Invoke(viewer, new object[] {new MouseEventArgs(MouseButtons.None, 0, second.X, second.Y, 0)});
+		Assert.Equal("http://images.example.com/1.png", Info);
+		Assert.Equal("80×60", Find<StatusBar>(viewer, "statusBar").Panels[1].Text);
+	}
+
+	[Fact]
+	public void SpaceAndTheContextMenuMarkACandidate()
+	{
+		WebImage[] images = Shown(2);
+		Key(viewer, Keys.Right);
+		Key(viewer, Keys.Space);
+		Assert.True(images[0].bSavePic);
+		viewer.ContextMenu.MenuItems[1].PerformClick();
+		Assert.False(images[0].bSavePic);
+		viewer.ContextMenu.MenuItems[1].PerformClick();
+		Assert.Equal(new[] {images[0]}, viewer.getSaveImages());
+	}
+
+	[Fact]
+	public void TheFullSizeViewerMovesWithTheGridMarksScrollsAndCloses()
+	{
+		WebImage[] images = Shown(2, 300, 3000);
+		Key(viewer, Keys.Right);
+		viewer.ContextMenu.MenuItems[0].PerformClick();
+		OriginalViewForm view = Open<OriginalViewForm>();
+		Menu.MenuItemCollection menu = Find<PictureBox>(view, "pictureBox1").ContextMenu.MenuItems;
+		Assert.Equal("TaldaTec - http://images.example.com/0.png (300×3000)", view.Text);
+
+		menu[0].PerformClick();
+		Assert.Equal(1, viewer.getSelectedIndex());
+		Assert.Equal("http://images.example.com/1.png", view.getImageUrl());
+		menu[1].PerformClick();
+		Assert.Equal(0, viewer.getSelectedIndex());
+		Key(view, Keys.Space);
+		Assert.True(images[0].bSavePic);
+
+		Panel panel = Find<Panel>(view, "panel1");
+		typeof(Control).GetMethod("OnMouseWheel", BindingFlags.Instance | BindingFlags.NonPublic)
+			.Invoke(view, new object[] {new MouseEventArgs(MouseButtons.None, 0, 10, 10, -120)});
+		Assert.Equal(-120, panel.AutoScrollPosition.Y);
+
+		menu[5].PerformClick();
+		Assert.True(view.IsDisposed);
+		Assert.Null(viewer.getOriginalViewerUrls());
+	}
+
+	[Fact]
+	public void ViewOriginalViewersListsThemAndFocusesTheOneChosen()
+	{
+		Shown(2);
+		Key(viewer, Keys.Right);
+		Key(viewer, Keys.Enter);
+		Key(viewer, Keys.Right);
+		Key(viewer, Keys.Enter);
+		OriginalViewForm[] views = Application.OpenForms.OfType<OriginalViewForm>().ToArray();
+
+		Popup(View);
+		Menu.MenuItemCollection viewers = View.MenuItems[2].MenuItems;
+		Assert.Equal(new[] {"http://images.example.com/0.png", "http://images.example.com/1.png"},
+			viewers.Cast<MenuItem>().Select(item => item.Text));
+		viewers[0].PerformClick();
+		WaitFor(() => views[0].Focused, "the first viewer to get the focus");
+	}
+
+	[Fact]
+	public void CopyAddressPutsItOnTheClipboard()
+	{
+		Shown(2);
+		Key(viewer, Keys.Right);
+		Key(viewer, Keys.Right);
+		viewer.ContextMenu.MenuItems[2].PerformClick();
+		Assert.Equal("http://images.example.com/1.png", Clipboard.GetText());
+		Assert.Equal("Send URI to Clipboard : http://images.example.com/1.png", Info);
+	}
+
+	[Fact]
+	public void OptionsResizeTheThumbnailsAndAreReadAtTheNextStart()
+	{
+		string root = Path.Combine(workDir, "pictures");
+		WhenShown<OptionForm>(dialog =>
+		{
+			Find<NumericUpDown>(dialog, "nudThumbW").Value = 120;
+			Find<NumericUpDown>(dialog, "nudThumbH").Value = 90;
+			Find<TextBox>(dialog, "textBoxSavePath").Text = root;
+			Find<RadioButton>(dialog, "radioFolderDay").Checked = true;
+			Find<Button>(dialog, "buttonOK").PerformClick();
+		});
+		form.Menu.MenuItems[3].MenuItems[0].PerformClick();
+		Assert.Equal(new Size(120, 90), new Size(viewer.getThumbWidth(), viewer.getThumbHeight()));
+
+		FormMain next = new FormMain();
+		Assert.Equal(120, next.getThumbViewerControlInstance().getThumbWidth());
+		WhenShown<OptionForm>(dialog =>
+		{
+			Assert.Equal(90, Find<NumericUpDown>(dialog, "nudThumbH").Value);
+			Assert.Equal(root, Find<TextBox>(dialog, "textBoxSavePath").Text);
+			Assert.True(Find<RadioButton>(dialog, "radioFolderDay").Checked);
+			dialog.Close();
+		});
+		next.Menu.MenuItems[3].MenuItems[0].PerformClick();
+		next.Dispose();
+	}
+
+	[Fact]
+	public void ViewMenuReopensTheThreadListAndPutsItBack()
+	{
+		Open<ThreadList>().Close();
+		Popup(View);
+		Assert.True(View.MenuItems[0].Enabled);
+		View.MenuItems[0].PerformClick();
+		ThreadList list = Open<ThreadList>();
+		list.Left = 10;
+
+		View.MenuItems[1].PerformClick();
+		Assert.Equal(new Rectangle(form.Width, 0, 300, Screen.PrimaryScreen.WorkingArea.Height), list.Bounds);
+	}
+
+	[Fact]
+	public void FileExitClosesTheWindows()
+	{
+		form.Menu.MenuItems[0].MenuItems[2].PerformClick();
+		Assert.True(form.IsDisposed);
+		Assert.Empty(Application.OpenForms);
+	}
+
+	[Fact]
+	public void ClosingTheWindowSavesTheCandidates()
+	{
+		Shown(2)[1].toggleSavePic();
+		form.Close();
+		Assert.True(File.Exists(Path.Combine("img", DateTime.Now.ToString("yyyyMM"), "1.png")));
 	}
 }
