@@ -107,6 +107,15 @@ public abstract class FormTest : IDisposable
 		Directory.Delete(workDir, true);
 	}
 
+	/// <summary>A main window shown as the program's Main shows it.</summary>
+	public static T Start<T>() where T : Form, new()
+	{
+		T form = new T();
+		form.Show();
+		Application.DoEvents();
+		return form;
+	}
+
 	/// <summary>Pumps the window messages until done holds, for ten seconds at most.</summary>
 	public static void WaitFor(Func<bool> done, string what)
 	{
@@ -170,6 +179,25 @@ public abstract class FormTest : IDisposable
 			}
 		};
 		timer.Start();
+	}
+
+	/// <summary>
+	/// View > thread list reopens the closed list (a form of type T) and View > default layout
+	/// puts it back in the 300-pixel strip right of the main window; both programs lay out so.
+	/// </summary>
+	public static void ReopenAndPutBack<T>(Form form) where T : Form
+	{
+		MenuItem view = form.Menu.MenuItems[2];
+		Open<T>().Close();
+		Popup(view);
+		Assert.True(view.MenuItems[0].Enabled);
+		view.MenuItems[0].PerformClick();
+		T list = Open<T>();
+		list.Left = 10;
+
+		view.MenuItems[1].PerformClick();
+		Assert.Equal(Screen.PrimaryScreen.WorkingArea.Width - 300, form.Width);
+		Assert.Equal(new Rectangle(form.Width, 0, 300, Screen.PrimaryScreen.WorkingArea.Height), list.Bounds);
 	}
 
 	public static T Find<T>(Control parent, string name) where T : Control

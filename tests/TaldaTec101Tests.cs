@@ -11,14 +11,6 @@ using Xunit;
 /// <summary>TaldaTec alpha ver0.101, the older program, through its FormMain as it joins it.</summary>
 public class TaldaTec101Tests : FormTest
 {
-	private FormMain Start()
-	{
-		FormMain form = new FormMain();
-		form.Show();
-		Application.DoEvents();
-		return form;
-	}
-
 	private static string[] Urls(ThumbViewer viewer)
 	{
 		return viewer.getWebImage().Select(image => image.getImageURL()).ToArray();
@@ -58,7 +50,7 @@ public class TaldaTec101Tests : FormTest
 		string p2 = board.Picture("http://images.example.com/p2.png");
 		string p3 = board.Picture("http://uploader.example.net/p3.gif");
 		string dat = board.Thread("1165000001", "スレ", p1, p2.Substring(1), p3 + " <br> " + p1, "http://uploader.example.net/missing.jpg");
-		FormMain form = Start();
+		FormMain form = Start<FormMain>();
 		ThumbViewer viewer = form.getThumbViewerControlInstance();
 
 		viewer.startDownload(dat);
@@ -80,7 +72,7 @@ public class TaldaTec101Tests : FormTest
 	{
 		string root = Path.Combine(workDir, "saved");
 		Settings(root, 0);
-		FormMain form = Start();
+		FormMain form = Start<FormMain>();
 		ThumbViewer viewer = form.getThumbViewerControlInstance();
 		Shown(viewer, "http://images.example.com/a.png").toggleSavePic();
 		Shown(viewer, "http://images.example.com/b.png");
@@ -95,7 +87,7 @@ public class TaldaTec101Tests : FormTest
 		form.Dispose();
 
 		Settings("", 1);
-		form = Start();
+		form = Start<FormMain>();
 		Shown(form.getThumbViewerControlInstance(), "http://images.example.com/d.jpg").toggleSavePic();
 		form.saveImages();
 		Assert.True(File.Exists(Path.Combine(workDir, "img", DateTime.Now.ToString("yyyyMM"), "d.jpg")));
@@ -104,7 +96,7 @@ public class TaldaTec101Tests : FormTest
 	[Fact]
 	public void KeysMoveAndMarkAndTheFullSizeViewerFollows()
 	{
-		FormMain form = Start();
+		FormMain form = Start<FormMain>();
 		ThumbViewer viewer = form.getThumbViewerControlInstance();
 		int cols = viewer.getCols();
 		WebImage[] images = Enumerable.Range(0, cols + 2).Select(i => Shown(viewer, "http://images.example.com/" + i + ".png")).ToArray();
@@ -134,7 +126,7 @@ public class TaldaTec101Tests : FormTest
 	public void OptionsOkWritesTheSettingsThatTheNextStartReads()
 	{
 		string root = Path.Combine(workDir, "pictures");
-		FormMain form = Start();
+		FormMain form = Start<FormMain>();
 		WhenShown<OptionForm>(dialog =>
 		{
 			Find<TextBox>(dialog, "textBoxSavePath").Text = root;
@@ -144,7 +136,7 @@ public class TaldaTec101Tests : FormTest
 		form.Menu.MenuItems[3].MenuItems[0].PerformClick();
 		form.Dispose();
 
-		form = Start();
+		form = Start<FormMain>();
 		WhenShown<OptionForm>(dialog =>
 		{
 			Assert.Equal(root, Find<TextBox>(dialog, "textBoxSavePath").Text);
@@ -160,19 +152,8 @@ public class TaldaTec101Tests : FormTest
 	[Fact]
 	public void ViewMenuReopensTheThreadListAndPutsItBackAndFileExitCloses()
 	{
-		FormMain form = Start();
-		MenuItem view = form.Menu.MenuItems[2];
-		Open<ThreadList>().Close();
-		Popup(view);
-		Assert.True(view.MenuItems[0].Enabled);
-		view.MenuItems[0].PerformClick();
-		ThreadList list = Open<ThreadList>();
-		list.Left = 10;
-
-		view.MenuItems[1].PerformClick();
-		Assert.Equal(Screen.PrimaryScreen.WorkingArea.Width - 300, form.Width);
-		Assert.Equal(new System.Drawing.Rectangle(form.Width, 0, 300, Screen.PrimaryScreen.WorkingArea.Height), list.Bounds);
-
+		FormMain form = Start<FormMain>();
+		ReopenAndPutBack<ThreadList>(form);
 		form.Menu.MenuItems[0].MenuItems[2].PerformClick();
 		Assert.Empty(Application.OpenForms);
 	}

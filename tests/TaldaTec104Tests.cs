@@ -13,14 +13,6 @@ using Xunit;
 /// <summary>TaldaTec alpha ver0.104, through its FormMain as the program joins it.</summary>
 public class TaldaTec104Tests : FormTest
 {
-	private FormMain Start()
-	{
-		FormMain form = new FormMain();
-		form.Show();
-		Application.DoEvents();
-		return form;
-	}
-
 	private static string[] Urls(ThumbViewer viewer)
 	{
 		return viewer.getWebImage().Select(image => image.imageUrl).ToArray();
@@ -66,7 +58,7 @@ public class TaldaTec104Tests : FormTest
 		string p3 = board.Picture("http://uploader.example.net/p3.gif");
 		string missing = "http://uploader.example.net/missing.jpg";
 		string dat = board.Thread("1165000001", "スレ", p1, p2.Substring(1), p3 + " <br> " + p1, missing);
-		FormMain form = Start();
+		FormMain form = Start<FormMain>();
 		ThumbViewer viewer = form.getThumbViewerControlInstance();
 
 		viewer.startDownload(dat, "スレ");
@@ -83,7 +75,7 @@ public class TaldaTec104Tests : FormTest
 	{
 		string[] pictures = Enumerable.Range(1, 35).Select(i => board.Picture(string.Format("http://images.example.com/b{0:00}.jpg", i), 20, 20)).ToArray();
 		string dat = board.Thread("1165000002", "35枚", pictures);
-		FormMain form = Start();
+		FormMain form = Start<FormMain>();
 		ThumbViewer viewer = form.getThumbViewerControlInstance();
 		Button next = Find<Button>(form, "buttonShowNext");
 
@@ -106,7 +98,7 @@ public class TaldaTec104Tests : FormTest
 	public void EscapeStopsTheDownload()
 	{
 		string[] pictures = Enumerable.Range(1, 35).Select(i => board.Picture("http://images.example.com/b" + i + ".jpg")).ToArray();
-		FormMain form = Start();
+		FormMain form = Start<FormMain>();
 		ThumbViewer viewer = form.getThumbViewerControlInstance();
 
 		viewer.startDownload(board.Thread("1165000002", "35枚", pictures), "35枚");
@@ -122,7 +114,7 @@ public class TaldaTec104Tests : FormTest
 	{
 		string root = Path.Combine(workDir, "saved");
 		Settings(root, 0);
-		FormMain form = Start();
+		FormMain form = Start<FormMain>();
 		ThumbViewer viewer = form.getThumbViewerControlInstance();
 		WebImage a = Shown(viewer, "http://images.example.com/a.png");
 		Shown(viewer, "http://images.example.com/b.png");
@@ -141,7 +133,7 @@ public class TaldaTec104Tests : FormTest
 		form.Dispose();
 
 		Settings("", 1);
-		form = Start();
+		form = Start<FormMain>();
 		viewer = form.getThumbViewerControlInstance();
 		Shown(viewer, "http://images.example.com/d.jpg").toggleSavePic();
 		form.saveImages();
@@ -158,9 +150,7 @@ public class TaldaTec104WindowTests : FormTest
 	public TaldaTec104WindowTests()
 	{
 		Settings("", 1, 200, 100);
-		form = new FormMain();
-		form.Show();
-		Application.DoEvents();
+		form = Start<FormMain>();
 		viewer = form.getThumbViewerControlInstance();
 	}
 
@@ -326,15 +316,7 @@ public class TaldaTec104WindowTests : FormTest
 	[Fact]
 	public void ViewMenuReopensTheThreadListAndPutsItBack()
 	{
-		Open<ThreadList>().Close();
-		Popup(View);
-		Assert.True(View.MenuItems[0].Enabled);
-		View.MenuItems[0].PerformClick();
-		ThreadList list = Open<ThreadList>();
-		list.Left = 10;
-
-		View.MenuItems[1].PerformClick();
-		Assert.Equal(new Rectangle(form.Width, 0, 300, Screen.PrimaryScreen.WorkingArea.Height), list.Bounds);
+		ReopenAndPutBack<ThreadList>(form);
 	}
 
 	[Fact]
