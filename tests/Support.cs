@@ -146,19 +146,23 @@ public abstract class FormTest : IDisposable
 			"<thumbW>{2}</thumbW><thumbH>{3}</thumbH></ApplicationSetting>", rootPath, saveDirUnit, thumbW, thumbH));
 	}
 
+	/// <summary>Calls target's protected event handler (OnKeyDown, OnMouseDown...) as the window does.</summary>
+	public static void Raise(object target, string handler, EventArgs e)
+	{
+		target.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new object[] {e});
+	}
+
 	/// <summary>A key pressed in control, through the key handler that the window calls.</summary>
 	public static void Key(Control control, Keys key)
 	{
-		typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic)
-			.Invoke(control, new object[] {new KeyEventArgs(key)});
+		Raise(control, "OnKeyDown", new KeyEventArgs(key));
 		Application.DoEvents();
 	}
 
 	/// <summary>A menu opened, as the menu bar does before it shows the items.</summary>
 	public static void Popup(MenuItem menu)
 	{
-		typeof(MenuItem).GetMethod("OnPopup", BindingFlags.Instance | BindingFlags.NonPublic)
-			.Invoke(menu, new object[] {EventArgs.Empty});
+		Raise(menu, "OnPopup", EventArgs.Empty);
 	}
 
 	/// <summary>
@@ -208,10 +212,5 @@ public abstract class FormTest : IDisposable
 	public static T Open<T>() where T : Form
 	{
 		return Application.OpenForms.OfType<T>().Single();
-	}
-
-	public static Bitmap Picture(int w = 80, int h = 60)
-	{
-		return new Bitmap(w, h);
 	}
 }

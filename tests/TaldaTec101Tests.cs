@@ -19,7 +19,7 @@ public class TaldaTec101Tests : FormTest
 	private static WebImage Shown(ThumbViewer viewer, string url)
 	{
 		WebImage image = new WebImage(url);
-		image.setImage(Picture());
+		image.setImage(new System.Drawing.Bitmap(80, 60));
 		viewer.Add(image);
 		return image;
 	}

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Drawing;
-using System.Reflection;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -23,10 +22,10 @@ public class TaldaTec104Tests : FormTest
 		return Find<StatusBar>(viewer, "statusBar").Panels;
 	}
 
-	private static WebImage Shown(ThumbViewer viewer, string url)
+	internal static WebImage Shown(ThumbViewer viewer, string url, int w = 80, int h = 60)
 	{
 		WebImage image = new WebImage(url);
-		image.image = Picture();
+		image.image = new Bitmap(w, h);
 		viewer.Add(image);
 		return image;
 	}
@@ -156,13 +155,7 @@ public class TaldaTec104WindowTests : FormTest
 
 	private WebImage[] Shown(int count, int w = 80, int h = 60)
 	{
-		return Enumerable.Range(0, count).Select(i =>
-		{
-			WebImage image = new WebImage("http://images.example.com/" + i + ".png");
-			image.image = Picture(w, h);
-			viewer.Add(image);
-			return image;
-		}).ToArray();
+		return Enumerable.Range(0, count).Select(i => TaldaTec104Tests.Shown(viewer, "http://images.example.com/" + i + ".png", w, h)).ToArray();
 	}
 
 	private MenuItem View
@@ -192,8 +185,7 @@ public class TaldaTec104WindowTests : FormTest
 		Shown(2 * cols + 1);
 		// The thumbnail of index 1: past the title, the number strip and one column of 200 + 10.
 		Point second = new Point(10 + 210 + 20, 50 + 15 + 20);
-		typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
-			.Invoke(viewer, new object[] {new MouseEventArgs(MouseButtons.Left, 1, second.X, second.Y, 0)});
+		Raise(viewer, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, second.X, second.Y, 0));
 		Assert.Equal(1, viewer.getSelectedIndex());
 
 		for(int i = 1; i < cols; i++)
@@ -209,8 +201,7 @@ public class TaldaTec104WindowTests : FormTest
 		Assert.Equal(cols, viewer.getSelectedIndex());
 
 		Cursor.Position = viewer.PointToScreen(second);
-		typeof(Control).GetMethod("OnMouseMove", BindingFlags.Instance | BindingFlags.NonPublic)
-			.Invoke(viewer, new object[] {new MouseEventArgs(MouseButtons.None, 0, second.X, second.Y, 0)});
+		Raise(viewer, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, second.X, second.Y, 0));
 		Assert.Equal("http://images.example.com/1.png", Info);
 		Assert.Equal("80×60", Find<StatusBar>(viewer, "statusBar").Panels[1].Text);
 	}
@@ -247,8 +238,7 @@ public class TaldaTec104WindowTests : FormTest
 		Assert.True(images[0].bSavePic);
 
 		Panel panel = Find<Panel>(view, "panel1");
-		typeof(Control).GetMethod("OnMouseWheel", BindingFlags.Instance | BindingFlags.NonPublic)
-			.Invoke(view, new object[] {new MouseEventArgs(MouseButtons.None, 0, 10, 10, -120)});
+		Raise(view, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 10, 10, -120));
 		Assert.Equal(-120, panel.AutoScrollPosition.Y);
 
 		menu[5].PerformClick();
