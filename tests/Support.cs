@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -41,15 +42,15 @@ public sealed class Board : IDisposable
 		return dat;
 	}
 
-	/// <summary>Puts a w x h picture at address and returns the address.</summary>
-	public string Picture(string address, int w = 80, int h = 60)
+	/// <summary>Puts a w x h JPEG picture of one colour at address and returns the address.</summary>
+	public string Picture(string address, int w = 80, int h = 60, KnownColor colour = KnownColor.SteelBlue)
 	{
 		Directory.CreateDirectory(Path.GetDirectoryName(local(address)));
 		using(Bitmap bitmap = new Bitmap(w, h))
 		{
 			using(Graphics g = Graphics.FromImage(bitmap))
-				g.Clear(Color.SteelBlue);
-			bitmap.Save(local(address));
+				g.Clear(Color.FromKnownColor(colour));
+			bitmap.Save(local(address), ImageFormat.Jpeg);
 		}
 		return address;
 	}
@@ -202,6 +203,23 @@ public abstract class FormTest : IDisposable
 		view.MenuItems[1].PerformClick();
 		Assert.Equal(Screen.PrimaryScreen.WorkingArea.Width - 300, form.Width);
 		Assert.Equal(new Rectangle(form.Width, 0, 300, Screen.PrimaryScreen.WorkingArea.Height), list.Bounds);
+	}
+
+	/// <summary>
+	/// Whether the screen shows about colour (JPEG shifts it a little) in the middle of the part
+	/// of control that its parent shows.
+	/// </summary>
+	public static bool Shows(Control control, KnownColor colour)
+	{
+		Rectangle shown = Rectangle.Intersect(control.RectangleToScreen(control.ClientRectangle),
+			control.Parent.RectangleToScreen(control.Parent.ClientRectangle));
+		using(Bitmap pixel = new Bitmap(1, 1))
+		{
+			using(Graphics g = Graphics.FromImage(pixel))
+				g.CopyFromScreen(shown.X + shown.Width / 2, shown.Y + shown.Height / 2, 0, 0, pixel.Size);
+			Color expected = Color.FromKnownColor(colour), seen = pixel.GetPixel(0, 0);
+			return Math.Abs(seen.R - expected.R) + Math.Abs(seen.G - expected.G) + Math.Abs(seen.B - expected.B) < 24;
+		}
 	}
 
 	public static T Find<T>(Control parent, string name) where T : Control

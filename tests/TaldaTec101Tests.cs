@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -99,7 +100,14 @@ public class TaldaTec101Tests : FormTest
 		FormMain form = Start<FormMain>();
 		ThumbViewer viewer = form.getThumbViewerControlInstance();
 		int cols = viewer.getCols();
-		WebImage[] images = Enumerable.Range(0, cols + 2).Select(i => Shown(viewer, "http://images.example.com/" + i + ".png")).ToArray();
+		// JPEG pictures, each smaller than the one before, so the viewer shrinks over the picture it showed.
+		KnownColor[] colours = {KnownColor.SteelBlue, KnownColor.Orange};
+		string[] pictures = Enumerable.Range(0, cols + 2).Select(i => board.Picture(
+			"http://images.example.com/" + i + ".jpg", 400 - 20 * i, 300 - 20 * i, colours[i % 2])).ToArray();
+		// The thread lists the last post's picture first.
+		viewer.startDownload(board.Thread("1165000001", "スレ", pictures.Reverse().ToArray()));
+		WaitFor(() => !Working(form), "the download thread to end");
+		WebImage[] images = viewer.getWebImage();
 		Key(viewer, Keys.Right);
 		Key(viewer, Keys.Left);
 		Assert.Equal(0, viewer.getSelectedIndex()); // Left stops at the start of a row
@@ -112,10 +120,13 @@ public class TaldaTec101Tests : FormTest
 
 		Key(viewer, Keys.Enter);
 		OriginalViewForm view = Open<OriginalViewForm>();
-		Assert.Equal("TaldaTec. - http://images.example.com/1.png (80×60)", view.Text);
+		PictureBox picture = Find<PictureBox>(view, "pictureBox1");
+		Assert.Equal("TaldaTec. - http://images.example.com/1.jpg (380×280)", view.Text);
+		WaitFor(() => Shows(picture, colours[1]), "the picture to show");
 		Key(view, Keys.Right);
 		Assert.Equal(2, viewer.getSelectedIndex());
-		Assert.Equal("TaldaTec. - http://images.example.com/2.png (80×60)", view.Text);
+		Assert.Equal("TaldaTec. - http://images.example.com/2.jpg (360×260)", view.Text);
+		WaitFor(() => Shows(picture, colours[0]), "the next picture to show");
 		Key(view, Keys.Space);
 		Assert.True(images[2].isSavePic());
 		Key(view, Keys.Escape);

@@ -222,18 +222,30 @@ public class TaldaTec104WindowTests : FormTest
 	[Fact]
 	public void TheFullSizeViewerMovesWithTheGridMarksScrollsAndCloses()
 	{
-		WebImage[] images = Shown(2, 300, 3000);
+		// JPEG pictures of two widths: one of the moves shrinks the viewer over the picture it showed.
+		KnownColor[] colours = {KnownColor.SteelBlue, KnownColor.Orange};
+		string[] pictures = colours.Select((colour, i) => board.Picture("http://images.example.com/" + colour + ".jpg", 300 + 100 * i, 3000, colour)).ToArray();
+		viewer.startDownload(board.Thread("1165000001", "スレ", pictures), "スレ");
+		WaitFor(() => !Working(form), "the downloads");
+		WebImage[] images = viewer.getWebImage();
 		Key(viewer, Keys.Right);
 		viewer.ContextMenu.MenuItems[0].PerformClick();
 		OriginalViewForm view = Open<OriginalViewForm>();
-		Menu.MenuItemCollection menu = Find<PictureBox>(view, "pictureBox1").ContextMenu.MenuItems;
-		Assert.Equal("TaldaTec - http://images.example.com/0.png (300×3000)", view.Text);
+		PictureBox picture = Find<PictureBox>(view, "pictureBox1");
+		Menu.MenuItemCollection menu = picture.ContextMenu.MenuItems;
+		Assert.Equal("TaldaTec - " + images[0].imageUrl + " (" + images[0].image.Width + "×3000)", view.Text);
+		Action<int> showing = index =>
+		{
+			Assert.Equal(index, viewer.getSelectedIndex());
+			Assert.Equal(images[index].imageUrl, view.getImageUrl());
+			WaitFor(() => Shows(picture, colours[Array.IndexOf(pictures, images[index].imageUrl)]), "picture " + index + " to show");
+		};
 
+		showing(0);
 		menu[0].PerformClick();
-		Assert.Equal(1, viewer.getSelectedIndex());
-		Assert.Equal("http://images.example.com/1.png", view.getImageUrl());
+		showing(1);
 		menu[1].PerformClick();
-		Assert.Equal(0, viewer.getSelectedIndex());
+		showing(0);
 		Key(view, Keys.Space);
 		Assert.True(images[0].bSavePic);
 

@@ -65,7 +65,8 @@ namespace LanmeTia.Lib.Net
 			{
 				myWebClient = new WebClient();
 				myStream = myWebClient.OpenRead(imageUrl);
-				returnImage = Image.FromStream(myStream);
+				// A copy, as an Image read from a stream needs that stream open for its whole life.
+				using(Image read = Image.FromStream(myStream)) returnImage = new Bitmap(read);
 			}
 			catch
 			{

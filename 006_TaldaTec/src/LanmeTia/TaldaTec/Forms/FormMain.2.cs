@@ -233,7 +233,8 @@ namespace lanmetia.taldatec.forms
 				wc = new WebClient();	
 				st = wc.OpenRead(url);					
 				// Any failure to open or decode returns null, and the caller skips that URL.
-				img = Image.FromStream(st);
+				// A copy, as an Image read from a stream needs that stream open for its whole life.
+				using(Image read = Image.FromStream(st)) img = new Bitmap(read);
 							
 			}
 			catch{}
