@@ -22,10 +22,10 @@ public class TaldaTec104Tests : FormTest
 		return Find<StatusBar>(viewer, "statusBar").Panels;
 	}
 
-	internal static WebImage Shown(ThumbViewer viewer, string url, int w = 80, int h = 60)
+	internal static WebImage Shown(ThumbViewer viewer, string url)
 	{
 		WebImage image = new WebImage(url);
-		image.image = new Bitmap(w, h);
+		image.image = new Bitmap(80, 60);
 		viewer.Add(image);
 		return image;
 	}
@@ -153,9 +153,9 @@ public class TaldaTec104WindowTests : FormTest
 		viewer = form.getThumbViewerControlInstance();
 	}
 
-	private WebImage[] Shown(int count, int w = 80, int h = 60)
+	private WebImage[] Shown(int count)
 	{
-		return Enumerable.Range(0, count).Select(i => TaldaTec104Tests.Shown(viewer, "http://images.example.com/" + i + ".png", w, h)).ToArray();
+		return Enumerable.Range(0, count).Select(i => TaldaTec104Tests.Shown(viewer, "http://images.example.com/" + i + ".png")).ToArray();
 	}
 
 	private MenuItem View
