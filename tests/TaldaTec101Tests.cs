@@ -40,6 +40,19 @@ public class TaldaTec101Tests : FormTest
 		Assert.Equal(new[] {"0001|1165000001|一番目のスレ (2)", "0002|1165000002|二番目のスレ (1)"},
 			Rows(new ThreadList(new ThumbViewer())));
 
+		// A double-click opens the thread of the row, after a header click has sorted the list.
+		board.Thread("1165000003", "Aのスレ", "a");
+		FormMain form = Start<FormMain>();
+		DataGrid grid = Find<DataGrid>(Open<ThreadList>(), "dataGridThreadList");
+		Rectangle title = grid.GetCellBounds(0, 2);
+		Raise(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, title.X + 5, title.Y - 5, 0));
+		Raise(grid, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, title.X + 5, title.Y - 5, 0));
+		Assert.Equal("0003", grid[0, 0]);
+		Cursor.Position = grid.PointToScreen(new Point(title.X + 5, title.Y + 5));
+		Raise(grid, "OnDoubleClick", EventArgs.Empty);
+		Assert.Equal(Board.BoardUrl + "dat/1165000003.dat", form.getThumbViewerControlInstance().getHtmlUrl());
+		WaitFor(() => !Working(form), "the download thread to end");
+
 		using(new Board())
 			Assert.Empty(Rows(new ThreadList(new ThumbViewer())));
 	}

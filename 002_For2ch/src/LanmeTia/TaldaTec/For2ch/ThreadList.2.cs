@@ -151,15 +151,12 @@ namespace lanmetia.taldatec.for2ch
 		/* URLからデータを取得 */
 		private string dataDownload(string url)
 		{
-			System.Net.WebClient myWebClient = new System.Net.WebClient();
-
-			Stream stream = myWebClient.OpenRead(url);
-			StreamReader sr = new StreamReader(stream, (System.Text.Encoding)System.Text.Encoding.GetEncoding("Shift_JIS"));
-			string str = sr.ReadToEnd();
-			sr.Close();
-			stream.Close();
-
-			return str;
+			using (System.Net.WebClient myWebClient = new System.Net.WebClient())
+			using (Stream stream = myWebClient.OpenRead(url))
+			using (StreamReader sr = new StreamReader(stream, (System.Text.Encoding)System.Text.Encoding.GetEncoding("Shift_JIS")))
+			{
+				return sr.ReadToEnd();
+			}
 		}
 
 		//グリッドのダブルクリック
@@ -169,11 +166,11 @@ namespace lanmetia.taldatec.for2ch
 			Point kuriPos = dataGridThreadList.PointToClient(Cursor.Position);
 			System.Windows.Forms.DataGrid.HitTestInfo hitTest;
 			hitTest = dataGridThreadList.HitTest(kuriPos);
-			// Grid rows are matched to aryThread by index, so the grid must not be sorted or
-			// filtered or a click opens the wrong thread.
+			// A click past the last thread, on the new-row line, opens nothing.
 			if (hitTest.Row==-1 || hitTest.Row >= aryThread.Count)	return;
 
-			ThreadData thread = (ThreadData)aryThread[hitTest.Row];
+			// The row's "No." leads to its thread, as a header click may have sorted the grid.
+			ThreadData thread = (ThreadData)aryThread[int.Parse((string)dataGridThreadList[hitTest.Row, 0]) - 1];
 			string id    =thread.id;
 			string title = thread.title;
 
