@@ -207,18 +207,31 @@ public abstract class FormTest : IDisposable
 
 	/// <summary>
 	/// Whether the screen shows about colour (JPEG shifts it a little) in the middle of the part
-	/// of control that its parent shows.
+	/// of control that its parent shows, or as far down as fromTop.
 	/// </summary>
-	public static bool Shows(Control control, KnownColor colour)
+	public static bool Shows(Control control, KnownColor colour, int fromTop = -1)
 	{
 		Rectangle shown = Rectangle.Intersect(control.RectangleToScreen(control.ClientRectangle),
 			control.Parent.RectangleToScreen(control.Parent.ClientRectangle));
 		using(Bitmap pixel = new Bitmap(1, 1))
 		{
 			using(Graphics g = Graphics.FromImage(pixel))
-				g.CopyFromScreen(shown.X + shown.Width / 2, shown.Y + shown.Height / 2, 0, 0, pixel.Size);
+				g.CopyFromScreen(shown.X + shown.Width / 2, shown.Y + (fromTop < 0 ? shown.Height / 2 : fromTop), 0, 0, pixel.Size);
 			Color expected = Color.FromKnownColor(colour), seen = pixel.GetPixel(0, 0);
 			return Math.Abs(seen.R - expected.R) + Math.Abs(seen.G - expected.G) + Math.Abs(seen.B - expected.B) < 24;
+		}
+	}
+
+	/// <summary>The pixels that the screen shows in area of control.</summary>
+	public static byte[] Pixels(Control control, Rectangle area)
+	{
+		using(Bitmap bitmap = new Bitmap(area.Width, area.Height))
+		using(MemoryStream bytes = new MemoryStream())
+		{
+			using(Graphics g = Graphics.FromImage(bitmap))
+				g.CopyFromScreen(control.PointToScreen(area.Location), Point.Empty, area.Size);
+			bitmap.Save(bytes, ImageFormat.Bmp);
+			return bytes.ToArray();
 		}
 	}
 

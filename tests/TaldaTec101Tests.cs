@@ -17,10 +17,10 @@ public class TaldaTec101Tests : FormTest
 		return viewer.getWebImage().Select(image => image.getImageURL()).ToArray();
 	}
 
-	private static WebImage Shown(ThumbViewer viewer, string url)
+	private static WebImage Shown(ThumbViewer viewer, string url, int w = 80, int h = 60)
 	{
 		WebImage image = new WebImage(url);
-		image.setImage(new System.Drawing.Bitmap(80, 60));
+		image.setImage(new System.Drawing.Bitmap(w, h));
 		viewer.Add(image);
 		return image;
 	}
@@ -79,6 +79,9 @@ public class TaldaTec101Tests : FormTest
 		WaitFor(() => !Working(form), "the download thread to end");
 		Assert.Equal(11, many.Count(url => board.Requests(url) == 1));
 		Assert.Equal("Images : 14/15", Find<StatusBar>(form, "statusBar").Text);
+
+		// A very thin picture still gets a thumbnail.
+		Shown(viewer, "http://images.example.com/spacer.gif", 400, 1);
 	}
 
 	[Fact]

@@ -84,6 +84,13 @@ public class TaldaTec104Tests : FormTest
 		// A batch of 30 ends when a thread finds it full; the other thread's picture may be in flight.
 		Assert.InRange(first.Length, 29, 30);
 		Assert.True(next.Visible);
+		// A repaint of the third row alone numbers its thumbnails as a whole repaint does.
+		Rectangle label = new Rectangle(10, 50 + 2 * 145 + 3, 27, 11);
+		viewer.Refresh();
+		byte[] whole = Pixels(viewer, label);
+		viewer.Invalidate(new Rectangle(0, 50 + 2 * 145, viewer.ClientSize.Width, 145));
+		viewer.Update();
+		Assert.Equal(whole, Pixels(viewer, label));
 
 		next.PerformClick();
 		WaitFor(() => !Working(form), "the next batch");
@@ -228,6 +235,8 @@ public class TaldaTec104WindowTests : FormTest
 		viewer.startDownload(board.Thread("1165000001", "スレ", pictures), "スレ");
 		WaitFor(() => !Working(form), "the downloads");
 		WebImage[] images = viewer.getWebImage();
+		Key(viewer, Keys.Enter);
+		Assert.Empty(Application.OpenForms.OfType<OriginalViewForm>()); // nothing selected yet
 		Key(viewer, Keys.Right);
 		viewer.ContextMenu.MenuItems[0].PerformClick();
 		OriginalViewForm view = Open<OriginalViewForm>();
@@ -248,6 +257,10 @@ public class TaldaTec104WindowTests : FormTest
 		showing(0);
 		Key(view, Keys.Space);
 		Assert.True(images[0].bSavePic);
+		WaitFor(() => Shows(picture, KnownColor.Pink, 20), "the Candidate banner");
+		menu[2].PerformClick();
+		Assert.False(images[0].bSavePic);
+		WaitFor(() => Shows(picture, colours[Array.IndexOf(pictures, images[0].imageUrl)], 20), "the banner to go");
 
 		Panel panel = Find<Panel>(view, "panel1");
 		Raise(view, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 10, 10, -120));

@@ -206,6 +206,8 @@ namespace lanmetia.taldatec.forms
 				g.FillRectangle(Brushes.Pink, x, y, w, h);
 				Font font = new Font("Ariel", 14);
 				g.DrawString("Save", font, Brushes.Blue, x, y);
+				font.Dispose();
+				g.Dispose();
 			}
 		}
 	}

@@ -57,6 +57,7 @@ namespace LanmeTia.TaldaTec.Forms
 			{
 				if( components != null )
 					components.Dispose();
+				fontSave.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -296,6 +297,7 @@ namespace LanmeTia.TaldaTec.Forms
 
 			// 情報バーを表示
 			drawInfoBar( img, ClientSize.Width, g);
+			g.Dispose();
 
 			// The title bar shows the URL and the size of the image before scaling.
 			String s = String.Format("{0} - {1} ({2}×{3})", "TaldaTec",
@@ -663,6 +665,8 @@ namespace LanmeTia.TaldaTec.Forms
 			WebImage[] webImages = parentViewer.getWebImage();		// 画像ターゲット
 			int selectedIndex = parentViewer.getSelectedIndex();
 			toggleSavePicture(selectedIndex, webImages);
+			// Redraws at once so the Saved or Candidate banner reflects the new state, as Space does.
+			drawImage(selectedIndex);
 		}
 
 		private void menuItemClose_Click(object sender, EventArgs e)

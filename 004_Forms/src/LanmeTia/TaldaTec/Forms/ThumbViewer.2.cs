@@ -76,18 +76,20 @@ namespace lanmetia.taldatec.forms
 			System.Drawing.Image img = webImage.getImage();
 			Bitmap bmp;
 			// Scales the longer side to the cell size and keeps the aspect ratio. For example,
-			// 800×600 becomes 160×120 and 300×600 becomes 60×120.
+			// 800×600 becomes 160×120 and 300×600 becomes 60×120; the shorter side keeps at least
+			// one pixel, so 800×1 becomes 160×1.
 			if (img.Width > img.Height)
-				bmp = new Bitmap(img, thumbWidth, thumbWidth * img.Height / img.Width);
+				bmp = new Bitmap(img, thumbWidth, Math.Max(1, thumbWidth * img.Height / img.Width));
 			else
-				bmp = new Bitmap(img, thumbHeight * img.Width / img.Height, thumbHeight);
+				bmp = new Bitmap(img, Math.Max(1, thumbHeight * img.Width / img.Height), thumbHeight);
 
 			webImage.setThumbBitmap(bmp);
 			aryWebImage.Add(webImage);
 			updateRowsCols();
 
 			// Draws only the new cell straight away rather than repainting the whole control.
-			drawOne(this.CreateGraphics(), aryWebImage.Count - 1);
+			using (Graphics g = this.CreateGraphics())
+				drawOne(g, aryWebImage.Count - 1);
 
 		}
 
@@ -131,6 +133,7 @@ namespace lanmetia.taldatec.forms
 			if (selectedIndex != -1)
 				drawOne(g, selectedIndex);
 			drawOne(g, newSelectedIndex);
+			g.Dispose();
 			Invalidate();
 			selectedIndex = newSelectedIndex;
 		}
@@ -241,6 +244,8 @@ namespace lanmetia.taldatec.forms
 				{
 					components.Dispose();
 				}
+				framePen.Dispose();
+				frameSelectedPen.Dispose();
 			}
 			base.Dispose( disposing );
 		}

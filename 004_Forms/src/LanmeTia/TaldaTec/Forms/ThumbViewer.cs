@@ -32,7 +32,6 @@ namespace LanmeTia.TaldaTec.Forms
 		System.Collections.ArrayList aryOrgViewer = new ArrayList();
 
 		private int showImgIndex=1;		//表示画像のインデックス
-		private int showImgCountUp=0;	//表示される画像全体のカウント
 
 		//Colors
 		Pen framePen = new Pen(Color.Black,1);
@@ -104,12 +103,11 @@ namespace LanmeTia.TaldaTec.Forms
 				if(wi != null)
 					wi.dispose();
 			}
+			// The base index is advanced by the images of this batch, so the next batch continues
+			// the numbering rather than restarting.
+			showImgIndex+=aryWebImage.Count;
 			aryWebImage.Clear();
 			selectedIndex = -1;
-			// The base index is advanced by the count drawn so far, so the next batch continues
-			// the numbering rather than restarting.
-			showImgIndex+=showImgCountUp;
-			showImgCountUp=0;
 
 			updateRowsCols();
 			Invalidate();
@@ -126,6 +124,7 @@ namespace LanmeTia.TaldaTec.Forms
 			drawOne(g,index);
 			drawImageInfo(g,index);
 			drawFrame(g,index);
+			g.Dispose();
 		}
 		private Point getDrawPos(int index)
 		{
@@ -195,10 +194,8 @@ namespace LanmeTia.TaldaTec.Forms
 			int x = p.X;
 			int y = p.Y+3;
 
-			// The shown number is the base plus a running counter that rises on every call.
-			// OnPaint resets the counter before its loop, so the label follows draw order, not the
-			// index alone.
-			string s = string.Format("{0:0000}",showImgIndex+(showImgCountUp++));
+			// The shown number is the base plus the index, whichever rows a paint draws.
+			string s = string.Format("{0:0000}",showImgIndex+index);
 			g.FillRectangle(Brushes.LightCoral,x,y,27,11);
 			g.DrawString(s,fontInfo,Brushes.White,x,y);
 		}
@@ -219,6 +216,7 @@ namespace LanmeTia.TaldaTec.Forms
 		{
 			Graphics g = CreateGraphics();
 			drawFrame(g,newSelectedIndex);
+			g.Dispose();
 			// Invalidate repaints later with selectedIndex already updated below, so the full
 			// repaint draws the frames with the new selection.
 			Invalidate();
@@ -226,6 +224,8 @@ namespace LanmeTia.TaldaTec.Forms
 		}	
 		protected void openOriginalViewForm()
 		{
+			if(selectedIndex < 0)
+				return;
 			OriginalViewForm orgView = new OriginalViewForm(this);
 			orgView.drawImage(selectedIndex);
 			//いろんなオリジナルウィンドウを配列に追加
@@ -434,9 +434,6 @@ namespace LanmeTia.TaldaTec.Forms
 				}
 				bKeyDown = false;
 			}
-			// Must be reset before the loop; drawImageInfo depends on it starting at zero for each
-			// paint.
-			showImgCountUp = 0;
 			for(int i = startRow * cols;
 				i < Math.Min(endRow * cols, aryWebImage.Count);
 				++i)
@@ -602,6 +599,9 @@ namespace LanmeTia.TaldaTec.Forms
 				{
 					components.Dispose();
 				}
+				foreach(IDisposable d in new IDisposable[] {framePen, frameSelectedPen, linePen, linePenGray, linePenWhite,
+					fontTitle, fontUrl, fontBoard, fontInfo})
+					d.Dispose();
 			}
 			base.Dispose( disposing );
 		}
