@@ -73,15 +73,20 @@ public class TaldaTec101Tests : FormTest
 		Assert.Equal("Images : 3/4", Find<StatusBar>(form, "statusBar").Text);
 		Assert.Equal(1, board.Requests(dat));
 
-		// One run tries a dozen pictures at the most.
+		// One run tries a dozen pictures at the most; opening it while another downloads ends that one first.
 		string[] many = Enumerable.Range(1, 15).Select(i => board.Picture("http://images.example.com/m" + i + ".jpg")).ToArray();
+		viewer.startDownload(dat);
 		viewer.startDownload(board.Thread("1165000002", "15枚", many));
 		WaitFor(() => !Working(form), "the download thread to end");
 		Assert.Equal(11, many.Count(url => board.Requests(url) == 1));
-		Assert.Equal("Images : 14/15", Find<StatusBar>(form, "statusBar").Text);
+		Assert.Equal("Images : 11/15", Find<StatusBar>(form, "statusBar").Text);
 
 		// A very thin picture still gets a thumbnail.
 		Shown(viewer, "http://images.example.com/spacer.gif", 400, 1);
+
+		viewer.startDownload(dat);
+		form.Close();
+		Assert.False(Working(form)); // the download ends with the window
 	}
 
 	[Fact]

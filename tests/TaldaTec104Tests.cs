@@ -67,6 +67,14 @@ public class TaldaTec104Tests : FormTest
 		Assert.All(new[] {p1, p2, p3, missing}, url => Assert.Equal(1, board.Requests(url)));
 		Assert.Equal("4/4", Status(viewer)[Status(viewer).Count - 1].Text);
 		Assert.Equal(dat, viewer.getHtmlUrl());
+
+		// Opening another thread while one downloads ends that download first.
+		string other = board.Picture("http://images.example.com/other.jpg");
+		viewer.startDownload(dat, "スレ");
+		viewer.startDownload(board.Thread("1165000002", "他", other), "他");
+		WaitFor(() => !Working(form), "the other thread");
+		Assert.Equal(new[] {other}, Urls(viewer));
+		Assert.Equal(1, board.Requests(other));
 	}
 
 	[Fact]
@@ -345,8 +353,11 @@ public class TaldaTec104WindowTests : FormTest
 	[Fact]
 	public void ClosingTheWindowSavesTheCandidates()
 	{
+		string[] pictures = Enumerable.Range(1, 10).Select(i => board.Picture("http://images.example.com/b" + i + ".jpg")).ToArray();
+		viewer.startDownload(board.Thread("1165000001", "スレ", pictures), "スレ");
 		Shown(2)[1].toggleSavePic();
 		form.Close();
+		Assert.False(Working(form)); // the downloads end with the window
 		Assert.True(File.Exists(Path.Combine("img", DateTime.Now.ToString("yyyyMM"), "1.png")));
 	}
 }

@@ -287,8 +287,7 @@ namespace lanmetia.taldatec.forms
 				addToThumbViewerDelegate d = new addToThumbViewerDelegate(addToThumbViewer);
 				this.Invoke(d, new object[]{webImage});
 			}else{
-				// imgCount is never reset, so it keeps growing across downloads while totalImgNum
-				// is overwritten by each list.
+				// imgCount counts the pictures of this download; startDownload resets it.
 				imgCount++;
 				this.statusBar.Text = String.Format("Images : {0}/{1}",imgCount,totalImgNum);
 				thumbViewer.Add(webImage);
@@ -329,6 +328,8 @@ namespace lanmetia.taldatec.forms
 				// overwrite each other in a folder, whatever their original format, and are always
 				// written as JPEG.
 				string fileName = System.IO.Path.GetFileName(webImage.getImageURL());
+				// '?' is removed, as a file name on Windows may not hold it.
+				fileName = fileName.Replace("?", "");
 				string saveFilePath = System.IO.Path.Combine(imgPath, fileName);				
 				webImage.getImage().Save(saveFilePath, System.Drawing.Imaging.ImageFormat.Jpeg);
 				addCount ++;
@@ -341,6 +342,7 @@ namespace lanmetia.taldatec.forms
 		/// ダウンロードスレッドを起動
 		/// </summary>
 		public void startDownload(){
+			imgCount = 0;
 			working = true;
 			workerThread = new Thread(new ThreadStart(down));
 			workerThread.Name = "AddImage";
@@ -433,11 +435,10 @@ namespace lanmetia.taldatec.forms
 
 		protected override void OnClosed(System.EventArgs e)
 		{
-			//アプリケーション終了時にスレッドサスペンド
+			//アプリケーション終了時にスレッド停止
 			this.statusBar.Text = "スレッド停止中...";
 			if(workerThread != null && workerThread.IsAlive){
-				workerThread.Suspend();
-				workerThread.Join (500);
+				stopThread();
 			}
 			this.statusBar.Text = "終了します";
 			base.OnClosed (e);
@@ -448,8 +449,20 @@ namespace lanmetia.taldatec.forms
 		{
 			// A background colour change serves as the signal to start downloading the URL held by
 			// the thumbnail viewer.
+			// A download still under way ends first.
+			stopThread();
 			htmlUrl = thumbViewer.getHtmlUrl();
 			startDownload();
+		}
+
+		/// <summary>
+		/// ダウンロードスレッドを停止する
+		/// </summary>
+		private void stopThread(){
+			// The thread ends after the picture it has in hand. The window's messages are pumped
+			// meanwhile, as the thread hands its pictures over by Invoke.
+			working = false;
+			while(workerThread != null && !workerThread.Join(10)) Application.DoEvents();
 		}
 
 		private void setThreadListOpen(bool b){

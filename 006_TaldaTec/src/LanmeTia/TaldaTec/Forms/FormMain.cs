@@ -351,6 +351,16 @@ namespace LanmeTia.TaldaTec.Forms
 				stopThreadDelegate dlgt = new stopThreadDelegate(stopThread);
 				this.Invoke(dlgt);
 			}
+			else
+			{
+				// Each download thread ends after the picture it has in hand. The window's messages
+				// are pumped meanwhile, as the threads hand their pictures over by Invoke.
+				working = false;
+				while(!(workerThread == null || workerThread.Join(10)) || !(workerThread2 == null || workerThread2.Join(10)))
+				{
+					Application.DoEvents();
+				}
+			}
 		}
 
 		public void saveImages()
@@ -584,6 +594,8 @@ namespace LanmeTia.TaldaTec.Forms
 		/// </summary>
 		private void FormMain_BackColorChanged(object sender, System.EventArgs e)
 		{
+			// A download still under way ends first, before the counters and the list are reset.
+			stopThread();
 			htmlUrl = thumbViewer.getHtmlUrl();
 			imgCount = 0;
 			lastDownImgIndex = 0;
@@ -669,6 +681,9 @@ namespace LanmeTia.TaldaTec.Forms
 			// exists.
 			if(buttonShowNext.Visible)
 			{
+				// A batch still downloading ends first; Next goes on after its last picture.
+				stopThread();
+
 				//途中保存する
 				saveImages();
 

@@ -361,9 +361,8 @@ namespace lanmetia.taldatec.forms
 		public bool saveSetting() {
 			XmlSerializer sz = new XmlSerializer(typeof(ApplicationSetting) );
 			// FileMode.Create replaces any existing settings file with the new contents.
-			FileStream fs = new FileStream(SETTING_FILE, FileMode.Create);
-			sz.Serialize(fs , appSettings);
-			fs.Close();
+			using (FileStream fs = new FileStream(SETTING_FILE, FileMode.Create))
+				sz.Serialize(fs , appSettings);
 			return true;
 		}
 
@@ -371,10 +370,8 @@ namespace lanmetia.taldatec.forms
 			XmlSerializer sz = new XmlSerializer(typeof(ApplicationSetting) );
 			// Returns null when no settings file exists yet, so callers must supply defaults.
 			if (File.Exists(SETTING_FILE)) {
-				FileStream fs = new FileStream(SETTING_FILE, FileMode.Open );
-				ApplicationSetting setting = (ApplicationSetting) sz.Deserialize(fs);
-				fs.Close();
-				return setting;
+				using (FileStream fs = new FileStream(SETTING_FILE, FileMode.Open ))
+					return (ApplicationSetting) sz.Deserialize(fs);
 			} else return null;
 		}
 

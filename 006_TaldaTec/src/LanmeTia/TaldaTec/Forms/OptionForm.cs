@@ -551,9 +551,8 @@ namespace LanmeTia.TaldaTec.Forms
 			XmlSerializer serializer = new XmlSerializer( typeof (ApplicationSetting) );
 			// FileMode.Create truncates an existing settings file and rewrites it whole.
 			// setSettingFileName must be called before saving or loading.
-			FileStream fs = new FileStream( settingFileName, FileMode.Create );
-			serializer.Serialize( fs, appSettings );
-			fs.Close();
+			using ( FileStream fs = new FileStream( settingFileName, FileMode.Create ) )
+				serializer.Serialize( fs, appSettings );
 
 			return true;
 		}
@@ -569,9 +568,9 @@ namespace LanmeTia.TaldaTec.Forms
 			// fall back to createSettingFile.
 			if ( System.IO.File.Exists( this.settingFileName ) )
 			{
-				FileStream fs = new FileStream( this.settingFileName, FileMode.Open );
-				ApplicationSetting app_settings = (ApplicationSetting) serializer.Deserialize( fs );
-				fs.Close();
+				ApplicationSetting app_settings;
+				using ( FileStream fs = new FileStream( this.settingFileName, FileMode.Open ) )
+					app_settings = (ApplicationSetting) serializer.Deserialize( fs );
 
 				// appSettings is replaced only after a full deserialize. A malformed file throws
 				// before this line.
