@@ -356,7 +356,7 @@ namespace LanmeTia.TaldaTec.Forms
 				// Each download thread ends after the picture it has in hand. The window's messages
 				// are pumped meanwhile, as the threads hand their pictures over by Invoke.
 				working = false;
-				while(!(workerThread == null || workerThread.Join(10)) || !(workerThread2 == null || workerThread2.Join(10)))
+				while((workerThread != null && !workerThread.Join(10)) || (workerThread2 != null && !workerThread2.Join(10)))
 				{
 					Application.DoEvents();
 				}
