@@ -24,12 +24,14 @@ public sealed class Board : IDisposable
 	public const string BoardUrl = "http://yomi.bbspink.com/ascii2d/";
 	private readonly string folder = Path.Combine(Path.GetTempPath(), "board-" + Guid.NewGuid().ToString("N"));
 	private readonly StringWriter log = new StringWriter();
+	private readonly TextWriter writer;
 	private readonly BoardServer server;
 
 	public Board()
 	{
 		Directory.CreateDirectory(local(BoardUrl + "dat/"));
-		server = new BoardServer(folder, 0, TextWriter.Synchronized(log));
+		writer = TextWriter.Synchronized(log);
+		server = new BoardServer(folder, 0, writer);
 		WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", server.Port);
 	}
 
@@ -58,7 +60,9 @@ public sealed class Board : IDisposable
 	/// <summary>How many times the board answered for address.</summary>
 	public int Requests(string address)
 	{
-		return log.ToString().Split('\n').Count(line => line.StartsWith(address + " "));
+		// The synchronized writer locks itself while it writes, so the log is read whole.
+		lock(writer)
+			return log.ToString().Split('\n').Count(line => line.StartsWith(address + " "));
 	}
 
 	public void Stop()

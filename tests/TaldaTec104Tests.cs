@@ -116,6 +116,8 @@ public class TaldaTec104Tests : FormTest
 		ThumbViewer viewer = form.getThumbViewerControlInstance();
 
 		viewer.startDownload(board.Thread("1165000002", "35枚", pictures), "35枚");
+		// Esc once a picture is in hand: the threads wait to hand it over, as no message is pumped.
+		Assert.True(System.Threading.SpinWait.SpinUntil(() => pictures.Sum(url => board.Requests(url)) > 0, 10000));
 		Key(viewer, Keys.Escape);
 		WaitFor(() => !Working(form), "the download threads to stop");
 		// Each thread ends with the picture it had in hand.
