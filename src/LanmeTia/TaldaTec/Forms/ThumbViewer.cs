@@ -87,13 +87,12 @@ namespace LanmeTia.TaldaTec.Forms
 			if(aryWebImage.Count % cols > 0)
 				rows++;
 
-			int euras = THREADTITLE_H+THREADTITLE_PADDING;
+			int titleAreaH = THREADTITLE_H+THREADTITLE_PADDING;
 			// Each row is INFO_H of number strip, then the thumb, then padding. The last row's
 			// bottom padding is dropped, so 3 rows give 50 + 3 * 145 - 10 = 475.
-			int y_max = euras + rows * (THUMB_H + THUMB_PADDING_H + INFO_H) - THUMB_PADDING_H;
-			int y = y_max;
+			int y_max = titleAreaH + rows * (THUMB_H + THUMB_PADDING_H + INFO_H) - THUMB_PADDING_H;
 			// Only the height drives scrolling; a width of 0 means no horizontal scrollbar.
-			AutoScrollMinSize = new Size(0, y);
+			AutoScrollMinSize = new Size(0, y_max);
 		}
 		public void clearAllImages()
 		{
@@ -114,7 +113,6 @@ namespace LanmeTia.TaldaTec.Forms
 		}
 		public void Add(WebImage webImage)
 		{
-			_ = webImage.image;
 			aryWebImage.Add(webImage);
 			updateRowsCols();
 
@@ -130,28 +128,28 @@ namespace LanmeTia.TaldaTec.Forms
 		{
 			int col = index % cols;
 			int row = index / cols;
-			int h = THREADTITLE_H+THREADTITLE_PADDING;
-			int i = (THUMB_W+THUMB_PADDING_W) * col + THUMB_PADDING_W;
-			int j = (THUMB_H+INFO_H+THUMB_PADDING_H) * row + h + AutoScrollPosition.Y;
+			int titleAreaH = THREADTITLE_H+THREADTITLE_PADDING;
+			int x = (THUMB_W+THUMB_PADDING_W) * col + THUMB_PADDING_W;
+			int y = (THUMB_H+INFO_H+THUMB_PADDING_H) * row + titleAreaH + AutoScrollPosition.Y;
 			
-			return new Point(i,j);
+			return new Point(x,y);
 		}
 		private void drawTitle(Graphics g)
 		{
-			int tx = 100;
-			int ty = 10;
+			int boardW = 100;
+			int boardX = THREADTITLE_PADDING;
 			// The white title box fills the width left after the coloured box, with its margins.
-			int bx = Width - (ty + tx + 10);
-			int by = ty + tx;
-			int my = 10 + AutoScrollPosition.Y;
-			int mwx = THREADTITLE_H;
+			int titleW = Width - (boardX + boardW + THREADTITLE_PADDING);
+			int titleX = boardX + boardW;
+			int top = THREADTITLE_PADDING + AutoScrollPosition.Y;
+			int boxH = THREADTITLE_H;
 
-			g.FillRectangle(Brushes.Turquoise,ty,my,tx,mwx);
-			g.FillRectangle(Brushes.MintCream,by,my,bx,mwx);
-			g.DrawString(threadTitle,fontTitle,Brushes.Black,by+10,my+5);
-			g.DrawString(htmlUrl,fontUrl,Brushes.Black,by+10,my+25);
-			g.DrawLine(linePen,by+10,my+22,by+bx-10,my+22);
-			g.DrawString("半角二次元",fontBoard,Brushes.White,ty+12,my+14);
+			g.FillRectangle(Brushes.Turquoise,boardX,top,boardW,boxH);
+			g.FillRectangle(Brushes.MintCream,titleX,top,titleW,boxH);
+			g.DrawString(threadTitle,fontTitle,Brushes.Black,titleX+10,top+5);
+			g.DrawString(htmlUrl,fontUrl,Brushes.Black,titleX+10,top+25);
+			g.DrawLine(linePen,titleX+10,top+22,titleX+titleW-10,top+22);
+			g.DrawString("半角二次元",fontBoard,Brushes.White,boardX+12,top+14);
 		}
 		private void drawOne(Graphics g, int index)
 		{
@@ -303,21 +301,21 @@ namespace LanmeTia.TaldaTec.Forms
 			if(x < THUMB_PADDING_W || x > cols*(THUMB_W + THUMB_PADDING_W))
 				return -1;
 			
-			int euras = THREADTITLE_H+THREADTITLE_PADDING;
-			int y_max = euras + rows * (THUMB_H + THUMB_PADDING_H + INFO_H) - THUMB_PADDING_H;
-			if(y - AutoScrollPosition.Y < euras || y - AutoScrollPosition.Y > y_max)
+			int titleAreaH = THREADTITLE_H+THREADTITLE_PADDING;
+			int y_max = titleAreaH + rows * (THUMB_H + THUMB_PADDING_H + INFO_H) - THUMB_PADDING_H;
+			if(y - AutoScrollPosition.Y < titleAreaH || y - AutoScrollPosition.Y > y_max)
 				return -1;
 
 			int col = x / (THUMB_W + THUMB_PADDING_W);
 			// The hit test mirrors the layout in getDrawPos. Each row band starts with the INFO_H
 			// number strip, and only the thumb area below it counts as a hit.
-			int row = (y - AutoScrollPosition.Y-euras) / (THUMB_H + THUMB_PADDING_H + INFO_H);
-			int y2 = y - AutoScrollPosition.Y-euras;
-			int degs = row * (THUMB_H + THUMB_PADDING_H + INFO_H) + INFO_H;
-			int dege = degs + THUMB_H;
+			int row = (y - AutoScrollPosition.Y-titleAreaH) / (THUMB_H + THUMB_PADDING_H + INFO_H);
+			int gridY = y - AutoScrollPosition.Y-titleAreaH;
+			int thumbTop = row * (THUMB_H + THUMB_PADDING_H + INFO_H) + INFO_H;
+			int thumbBottom = thumbTop + THUMB_H;
 			
 			// Clicks on the number strip or on the padding between rows return -1.
-			if(y2 < degs || y2 > dege)			
+			if(gridY < thumbTop || gridY > thumbBottom)			
 				return -1;
 			
 			int selectedIndex = row * cols + col;
@@ -483,12 +481,10 @@ namespace LanmeTia.TaldaTec.Forms
 		}
 		private int getEachStartY(int index)
 		{
-			int col = index % cols;
 			int row = index / cols;
-			int unko = THREADTITLE_H+THREADTITLE_PADDING;
-			int bk = unko + row * (THUMB_H + THUMB_PADDING_H + INFO_H) ;
+			int titleAreaH = THREADTITLE_H+THREADTITLE_PADDING;
 		
-			return bk;
+			return titleAreaH + row * (THUMB_H + THUMB_PADDING_H + INFO_H);
 		}
 		protected override void OnKeyDown(KeyEventArgs e)
 		{
@@ -500,8 +496,6 @@ namespace LanmeTia.TaldaTec.Forms
 			}
 			else if(e.KeyCode == Keys.Right)
 			{
-				int col = selectedIndex % cols;
-				
 				if(selectedIndex < wArrayImage.Length-1)
 				{
 					changeSelectedImage(selectedIndex+1);
@@ -510,8 +504,6 @@ namespace LanmeTia.TaldaTec.Forms
 			}
 			else if(e.KeyCode == Keys.Left)
 			{
-				int col = selectedIndex % cols;
-
 				if(selectedIndex > 0)
 				{
 					changeSelectedImage(selectedIndex-1);
