@@ -145,8 +145,8 @@ namespace lanmetia.taldatec.forms
 			{
 				int cols = parentViewer.getCols();
 				// For example, with 4 columns index 9 is in row 2, so Up moves to index 5.
-				int rows = selectedIndex / cols; //現在の行番号 行番号は0ベース
-				if (rows > 0)
+				int row = selectedIndex / cols; //現在の行番号 行番号は0ベース
+				if (row > 0)
 				{
 					drawImage(selectedIndex - cols);
 					parentViewer.changeSelectedImage(selectedIndex - cols);
@@ -156,9 +156,9 @@ namespace lanmetia.taldatec.forms
 			else if (e.KeyCode == Keys.Down)
 			{
 				int cols = parentViewer.getCols();
-				int num_rows = parentViewer.getRows();
-				int rows = selectedIndex / cols; //現在の行番号 行番号は0ベース
-				if (rows < num_rows && selectedIndex + cols < webImages.Length)
+				int rows = parentViewer.getRows();
+				int row = selectedIndex / cols; //現在の行番号 行番号は0ベース
+				if (row < rows && selectedIndex + cols < webImages.Length)
 				{
 					drawImage(selectedIndex + cols);
 					parentViewer.changeSelectedImage(selectedIndex + cols);

@@ -350,16 +350,16 @@ namespace lanmetia.taldatec.forms
 			}
 			else if (e.KeyCode == Keys.Up)
 			{
-				int rows = selectedIndex / cols; //現在の行番号 行番号は0ベース
-				if (rows > 0)
+				int row = selectedIndex / cols; //現在の行番号 行番号は0ベース
+				if (row > 0)
 					changeSelectedImage(selectedIndex - cols);
 			}
 			else if (e.KeyCode == Keys.Down)
 			{
-				int rows = selectedIndex / cols; //現在の行番号 行番号は0ベース
+				int row = selectedIndex / cols; //現在の行番号 行番号は0ベース
 				// The second test stops Down when the cell below is past the last image in a short
 				// final row.
-				if (rows < this.rows && selectedIndex + cols < webImages.Length)
+				if (row < rows && selectedIndex + cols < webImages.Length)
 					changeSelectedImage(selectedIndex + cols);
 			}
 			else if (e.KeyCode == Keys.Space)
