@@ -96,7 +96,7 @@ namespace lanmetia.taldatec.for2ch
 			DataGridTableStyle myTableStyle = new DataGridTableStyle();
 			myTableStyle.MappingName = dataTable.TableName;
 			this.dataGridThreadList.TableStyles.Add(myTableStyle);
-			((DataGridTableStyle)this.dataGridThreadList.TableStyles["ThreadList"]).GetType();
+			this.dataGridThreadList.TableStyles["ThreadList"].GetType();
 			this.dataGridThreadList.TableStyles["ThreadList"].GridColumnStyles[0].Width=50;
 			this.dataGridThreadList.TableStyles["ThreadList"].GridColumnStyles["No."].Width = 30;
 			// Width 0 together with the Hidden mapping keeps the ID column out of view while still
@@ -109,11 +109,11 @@ namespace lanmetia.taldatec.for2ch
 		}
 
 		/* スレッド一覧のHTMLページからスレッドのリストを取得 */
-		private void getThreadList(string boardUrl)
+		private void getThreadList(string subbackUrl)
 		{
 			aryThread.Clear();
 
-			string document = dataDownload(boardUrl);
+			string document = dataDownload(subbackUrl);
 
 			// Captures a ten-digit thread key before "/l50" and the title text up to the next "<"
 			// after the post count.
@@ -153,7 +153,7 @@ namespace lanmetia.taldatec.for2ch
 		{
 			using (System.Net.WebClient myWebClient = new System.Net.WebClient())
 			using (Stream stream = myWebClient.OpenRead(url))
-			using (StreamReader sr = new StreamReader(stream, (System.Text.Encoding)System.Text.Encoding.GetEncoding("Shift_JIS")))
+			using (StreamReader sr = new StreamReader(stream, System.Text.Encoding.GetEncoding("Shift_JIS")))
 			{
 				return sr.ReadToEnd();
 			}
@@ -163,9 +163,9 @@ namespace lanmetia.taldatec.for2ch
 		private void dataGridThreadList_DoubleClick(object sender, System.EventArgs e)
 		{
 			//カーソルの位置のセルを調べる
-			Point kuriPos = dataGridThreadList.PointToClient(Cursor.Position);
+			Point clickPos = dataGridThreadList.PointToClient(Cursor.Position);
 			System.Windows.Forms.DataGrid.HitTestInfo hitTest;
-			hitTest = dataGridThreadList.HitTest(kuriPos);
+			hitTest = dataGridThreadList.HitTest(clickPos);
 			// A click past the last thread, on the new-row line, opens nothing.
 			if (hitTest.Row==-1 || hitTest.Row >= aryThread.Count)	return;
 
