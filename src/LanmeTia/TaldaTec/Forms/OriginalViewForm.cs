@@ -189,25 +189,25 @@ namespace LanmeTia.TaldaTec.Forms
 
 			// タイトルバー、スクロールバーの幅
 
-			int clientWidth = this.Width - this.panel1.Width;
+			int frameWidth = this.Width - this.panel1.Width;
 			// The difference between the form size and the docked panel size is the title bar and
 			// border overhead, so it must be read before this.Size is changed.
-			int clientHeight = this.Height - this.panel1.Height;
+			int frameHeight = this.Height - this.panel1.Height;
 
 			// ピクチャボックスのサイズ
 
-			int clientW;
+			int dialogW;
 
 			// With multiple displays the width is not clamped, letting a wide image extend onto
 			// another screen; the height is always clamped.
 			if (bMultiDisplay)
-				clientW = img.Width + clientWidth;
+				dialogW = img.Width + frameWidth;
 			else
-				clientW = System.Math.Min(scrWidth - this.Left, clientWidth + img.Width);			
+				dialogW = System.Math.Min(scrWidth - this.Left, frameWidth + img.Width);			
 
-			int clientH = System.Math.Min(scrHeight - this.Top, clientHeight + img.Height);	
+			int dialogH = System.Math.Min(scrHeight - this.Top, frameHeight + img.Height);	
 
-			return new Size(clientW, clientH);
+			return new Size(dialogW, dialogH);
 		}
 
 
@@ -239,10 +239,10 @@ namespace LanmeTia.TaldaTec.Forms
 				// 最大化時
 
 				// 拡大率を求める
-				float wModRatio = (float)this.ClientSize.Width / (float)img.image.Width;
+				float wModRatio = (float)this.ClientSize.Width / img.image.Width;
 				// Scale factors that fit the image to the client area; for a 1920x1080 client and
 				// a 960x720 image, width gives 2.0 and height gives 1.5.
-				float hModRatio = (float)this.ClientSize.Height / (float)img.image.Height;
+				float hModRatio = (float)this.ClientSize.Height / img.image.Height;
 
 				// Scrolling is turned off in full-screen mode because the scaled image always fits
 				// the client area.
@@ -639,11 +639,11 @@ namespace LanmeTia.TaldaTec.Forms
 
 		private void contextMenu_Popup(object sender, EventArgs e)
 		{
-			// Menu item 3 is menuItemDialogMaxMin; its label follows the current window state.
+			// The maximize item's label follows the current window state.
 			if(this.WindowState == FormWindowState.Maximized)
-				contextMenu.MenuItems[3].Text = "元のサイズに戻す(&R)\tAlt+Enter";
+				menuItemDialogMaxMin.Text = "元のサイズに戻す(&R)\tAlt+Enter";
 			else if(this.WindowState == FormWindowState.Normal)
-				contextMenu.MenuItems[3].Text = "最大化(&X)\tAlt+Enter";
+				menuItemDialogMaxMin.Text = "最大化(&X)\tAlt+Enter";
 		}
 
 		private void menuItemNext_Click(object sender, EventArgs e)
