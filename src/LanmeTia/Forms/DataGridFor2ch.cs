@@ -1,33 +1,35 @@
+using System.Windows.Forms;
+
 namespace LanmeTia.Forms
 {
   /// <summary> 2ch関連検索用にDataGridを拡張したクラス</summary>
-  public partial class DataGridFor2ch : global::System.Windows.Forms.DataGrid
+  public partial class DataGridFor2ch : DataGrid
   {
     private int lastRowSelected;
     private bool rowSelecting;
 
     /// <summary> マウスを動かした時</summary>
     /// <param name="e">マウスイベント</param>
-    protected override void OnMouseMove(global::System.Windows.Forms.MouseEventArgs e)
+    protected override void OnMouseMove(MouseEventArgs e)
     {
       // While a drag that began on a row header is under way, left-button moves are swallowed so
       // the base grid cannot extend or change the selection; other buttons still pass through.
-      if (!rowSelecting || e.Button != global::System.Windows.Forms.MouseButtons.Left)
+      if (!rowSelecting || e.Button != MouseButtons.Left)
         base.OnMouseMove(e);
     }
 
     /// <summary> マウスボタンを押した時</summary>
     /// <param name="e">マウスイベント</param>
-    protected override void OnMouseDown(global::System.Windows.Forms.MouseEventArgs e)
+    protected override void OnMouseDown(MouseEventArgs e)
     {
       rowSelecting = false;
-      global::System.Windows.Forms.DataGrid.HitTestInfo hit = this.HitTest(e.X, e.Y);
-      if (hit.Type == global::System.Windows.Forms.DataGrid.HitTestType.Cell ||
-          hit.Type == global::System.Windows.Forms.DataGrid.HitTestType.RowHeader)
+      DataGrid.HitTestInfo hit = this.HitTest(e.X, e.Y);
+      if (hit.Type == DataGrid.HitTestType.Cell ||
+          hit.Type == DataGrid.HitTestType.RowHeader)
       {
         if (lastRowSelected != -1)
         {
-          global::System.Windows.Forms.CurrencyManager manager = (global::System.Windows.Forms.CurrencyManager)this.BindingContext[DataSource];
+          CurrencyManager manager = (CurrencyManager)this.BindingContext[DataSource];
           // The remembered row may no longer exist if the bound list shrank, so unselecting it
           // would index past the end; the whole selection is cleared instead.
           if (lastRowSelected < manager.Count)
@@ -35,7 +37,7 @@ namespace LanmeTia.Forms
           else
             ResetSelection();
         }
-        if (hit.Type == global::System.Windows.Forms.DataGrid.HitTestType.Cell)
+        if (hit.Type == DataGrid.HitTestType.Cell)
         {
           // A cell click starts a new single-row selection, so no header row is remembered for the
           // next click.
@@ -43,12 +45,12 @@ namespace LanmeTia.Forms
           base.OnMouseDown(e);
           Select(hit.Row);
         }
-        else if (hit.Type == global::System.Windows.Forms.DataGrid.HitTestType.RowHeader)
+        else if (hit.Type == DataGrid.HitTestType.RowHeader)
         {
-          if ((global::System.Windows.Forms.Control.ModifierKeys & global::System.Windows.Forms.Keys.Shift) == 0)
+          if ((Control.ModifierKeys & Keys.Shift) == 0)
             base.OnMouseDown(e);
           else
-            CurrentCell = new global::System.Windows.Forms.DataGridCell(hit.Row, hit.Column);
+            CurrentCell = new DataGridCell(hit.Row, hit.Column);
           Select(hit.Row);
           lastRowSelected = hit.Row;
           rowSelecting = true;
@@ -68,24 +70,24 @@ namespace LanmeTia.Forms
     /// SHIFT+上 下矢印キー、CTRL+SHIFT+HOME END キー、CTRL+A
     /// の入力がコントロールに渡さないようにする
     /// </remarks>
-    protected override bool ProcessCmdKey(ref global::System.Windows.Forms.Message msg, global::System.Windows.Forms.Keys keyData)
+    protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
     {
       // Only key-down and key-up messages are filtered; other messages always reach the base
       // class.
       if (msg.Msg == 0x100 || msg.Msg == 0x101)
       {
-        global::System.Windows.Forms.Keys keyCode = keyData & global::System.Windows.Forms.Keys.KeyCode;
+        Keys keyCode = keyData & Keys.KeyCode;
         // Shift+Up or Down would extend the selection through the grid's own logic, so it is
         // swallowed.
-        if ((keyData & global::System.Windows.Forms.Keys.Shift) == global::System.Windows.Forms.Keys.Shift &&
-            (keyCode == global::System.Windows.Forms.Keys.Up || keyCode == global::System.Windows.Forms.Keys.Down))
+        if ((keyData & Keys.Shift) == Keys.Shift &&
+            (keyCode == Keys.Up || keyCode == Keys.Down))
           return true;
-        if ((keyData & global::System.Windows.Forms.Keys.Shift) == global::System.Windows.Forms.Keys.Shift &&
-              (keyData & global::System.Windows.Forms.Keys.Control) == global::System.Windows.Forms.Keys.Control &&
-              (keyCode == global::System.Windows.Forms.Keys.Home || keyCode == global::System.Windows.Forms.Keys.End))
+        if ((keyData & Keys.Shift) == Keys.Shift &&
+              (keyData & Keys.Control) == Keys.Control &&
+              (keyCode == Keys.Home || keyCode == Keys.End))
           return true;
-        if ((keyData & global::System.Windows.Forms.Keys.Control) == global::System.Windows.Forms.Keys.Control &&
-              keyCode == global::System.Windows.Forms.Keys.A)
+        if ((keyData & Keys.Control) == Keys.Control &&
+              keyCode == Keys.A)
           return true;
       }
       return base.ProcessCmdKey(ref msg, keyData);
@@ -93,13 +95,13 @@ namespace LanmeTia.Forms
 
     /// <summary> コントロールが追加された時</summary>
     /// <param name="e">イベントデータ</param>
-    protected override void OnControlAdded(global::System.Windows.Forms.ControlEventArgs e)
+    protected override void OnControlAdded(ControlEventArgs e)
     {
       base.OnControlAdded(e);
       // Only the grid's own scroll bars are kept; any other child, such as a cell edit box, is
       // removed as soon as it is added.
-      if (e.Control is global::System.Windows.Forms.VScrollBar ||
-          e.Control is global::System.Windows.Forms.HScrollBar)
+      if (e.Control is VScrollBar ||
+          e.Control is HScrollBar)
         return;
       else
         Controls.Remove(e.Control);
