@@ -568,13 +568,10 @@ namespace LanmeTia.TaldaTec.Forms
 			// fall back to createSettingFile.
 			if ( System.IO.File.Exists( this.settingFileName ) )
 			{
-				ApplicationSetting app_settings;
+				// appSettings is replaced only after a full deserialize; a malformed file throws
+				// first.
 				using ( FileStream fs = new FileStream( this.settingFileName, FileMode.Open ) )
-					app_settings = (ApplicationSetting) serializer.Deserialize( fs );
-
-				// appSettings is replaced only after a full deserialize. A malformed file throws
-				// before this line.
-				this.appSettings = app_settings;
+					this.appSettings = (ApplicationSetting) serializer.Deserialize( fs );
 				return true;
 			}
 			return false;
